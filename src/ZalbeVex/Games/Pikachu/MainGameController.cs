@@ -1,0 +1,896 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+namespace ZalbeVex.Games.Pikachu
+{
+    /// <summary>
+    /// Central game flow: owns score, turns, hints and the countdown, and mirrors each change into
+    /// currentStoreData so a game can resume from PlayerPrefs.
+    /// </summary>
+    public class MainGameController : SingletonBehaviour<MainGameController>
+    {
+        [SerializeField]
+        private GameObject objectRootMainGame;
+
+        [SerializeField]
+        private Image imgTimer;
+
+        [SerializeField]
+        private Image imgBG;
+
+        #region Variables
+        private int score;
+        private int remainTurn;
+        private int hintQuantity;
+        [SerializeField]
+        private bool isMuteSfx;
+        [SerializeField]
+        private bool isMuteSong;
+        private bool isPlaying;
+        #endregion
+
+        #region Properties
+        public int Score
+        {
+            get => score;
+            set
+            {
+                score = value;
+                // Setters write through to currentStoreData, so assigning a property also changes
+                // the saved snapshot the next time it is written.
+                currentStoreData.Score = value;
+                txtScore.text = score.ToString();
+            }
+        }
+
+        public int RemainTurn
+        {
+            get => remainTurn;
+            set
+            {
+                remainTurn = value;
+                currentStoreData.RemainTurn = value;
+                if (remainTurn < 0)
+                {
+                    txtRemainTurn.text = string.Empty;
+                    currentStoreData.NeedResume = false;
+                    // Reaching below zero turns is the out-of-turns path: the save is marked not
+                    // resumable before any popup, so quitting here cannot resume a lost game. The
+                    // rewarded extra turn is offered only once per level (turnBonus below 1) and
+                    // only if a video is already loaded; otherwise the game ends at once.
+                    PlayerPrefs.SetString("storeData", UnityUltilities.ToBase64(JsonUtility.ToJson(currentStoreData)));
+                    if (turnBonus < 1 && UMController.Instance.IsRewardVideoLoaded)
+                    {
+                        SoundManager.Instance.PlaySfx("GameOver");
+                        ShowPopupMoreTurn();
+                    }
+                    else
+                    {
+                        GameOver();
+                    }
+                }
+                else
+                {
+                    txtRemainTurn.text = remainTurn.ToString();
+                }
+            }
+        }
+
+        public int HintQuantity
+        {
+            get => hintQuantity;
+            set
+            {
+                hintQuantity = value;
+                currentStoreData.HintQuantity = value;
+
+                // Hints can be topped up by video at most three times per level; hintBonus above 3
+                // disables the button whatever the count.
+                if (HintQuantity > 0 && hintBonus <= 3)
+                {
+                    txtHintQuantity.text = hintQuantity.ToString();
+                    btnHint.interactable = true;
+                }
+                else if (HintQuantity == 0 && hintBonus <= 3 && UMController.Instance.IsRewardVideoLoaded)
+                {
+                    txtHintQuantity.text = "+";
+                    btnHint.interactable = true;
+                }
+                else 
+                {
+                    txtHintQuantity.text = hintQuantity.ToString();
+                    btnHint.interactable = false;
+                }
+            }
+        }
+
+        public bool IsMuteSfx
+        {
+            get => isMuteSfx;
+            set
+            {
+                isMuteSfx = value;
+                SoundManager.Instance.ToggleMuteSfx(isMuteSfx);
+                PlayerPrefs.SetInt("PLAYERPREFS_SFX", isMuteSfx ? 1 : 0);
+                MenuController.Instance.IsMuteSfx = isMuteSfx;
+            }
+        }
+
+        public bool IsMuteSong
+        {
+            get => isMuteSong;
+            set
+            {
+                isMuteSong = value;
+                SoundManager.Instance.ToggleMuteSong(isMuteSong);
+                PlayerPrefs.SetInt("PLAYERPREFS_SONG", isMuteSong ? 1 : 0);
+                MenuController.Instance.IsMuteSong = isMuteSong;
+            }
+        }
+
+        public DifficultyLevel DLevel = DifficultyLevel.Easy;
+
+        /// <summary>
+        /// Scoring multiplier: Easy 1, Medium 2, Difficult 4. A match on Difficult gives 2 * 4 = 8
+        /// points.
+        /// </summary>
+        public int Coefficient => DLevel == DifficultyLevel.Difficult ? 4 : DLevel == DifficultyLevel.Medium ? 2 : 1;
+
+        public int Level = 1;
+
+        public bool IsPlaying
+        {
+            get => isPlaying;
+            set
+            {
+                // Returning early on an unchanged value avoids repeated banner show/hide calls.
+                if (isPlaying == value)
+                {
+                    return;
+                }
+
+                isPlaying = value;
+                if (isPlaying)
+                {
+                    UMController.Instance.ShowAdsBanner(false);
+                }
+                else
+                {
+                    UMController.Instance.ShowAdsBanner(true);
+                }
+                
+            }
+        }
+        #endregion
+
+        #region References
+        public LeaderBoardManager Leaderboard;
+        [SerializeField]
+        private Text txtScore;
+
+        [SerializeField]
+        private Text txtRemainTurn;
+
+        [SerializeField]
+        private Text txtHintQuantity;
+
+        [SerializeField]
+        private Sprite[] sprBackgrounds;
+
+        [Header("Button Object")]
+        #region Buttons
+        [SerializeField]
+        private Button btnHome;
+
+        [SerializeField]
+        private Button btnExit;
+
+        [SerializeField]
+        private Button btnRestart;
+
+        [SerializeField]
+        private Button btnPause;
+
+        [SerializeField]
+        private Toggle toggleSfx;
+
+        [SerializeField]
+        private Toggle toggleSong;
+
+        [SerializeField]
+        private Button btnRank;
+
+        [SerializeField]
+        private Button btnHint;
+
+        [SerializeField]
+        private Button btnChangeIconPack;
+
+        public enum STATE_BTN_PAUSE
+        {
+            Pause,
+            Resume
+        }
+
+        private STATE_BTN_PAUSE currentStateBtnPause;
+        #endregion
+        
+        [SerializeField]
+        private RectTransform rtfQuestionMark;
+
+        [SerializeField]
+        private GameObject[] objectsHideWhenPausing;
+
+        #endregion
+
+        public bool[] ArrCurrentState;
+
+        public int[] ArrCellItem;
+
+        private float time;
+
+        private int bonusScore;
+
+        private int hintBonus;
+
+        private int turnBonus;
+
+        private bool isPausing;
+
+        private bool isEndLevel;
+
+        private int idCurrentIconPack;
+
+        private StoreData currentStoreData;
+
+        // Private methods
+        private void Awake()
+        {
+        }
+
+        private void Start()
+        {
+            currentStoreData = new StoreData();
+
+            InitializeButton();
+            // Callbacks are set with "=", replacing any handler already on ItemPanel rather than
+            // adding to it.
+            SingletonBehaviour<ItemPanel>.Instance.OnChangeItems = HandleChangeItems;
+            SingletonBehaviour<ItemPanel>.Instance.OnEndLevel = HandleEndLevel;
+            SingletonBehaviour<ItemPanel>.Instance.OnMatchItemsCorrected = HandleMatchItemCorrect;
+            SingletonBehaviour<ItemPanel>.Instance.OnGetMatchInfo = SetMatchInfo;
+            objectRootMainGame.SetActive(false);
+            IsPlaying = false;
+            // Loading runs last because it may restore the board and open the pause popup, which
+            // needs the UI hidden above and the callbacks wired.
+            GetStoreData();
+        }
+
+        private void SetMatchInfo(bool[] arrCurrentState, int[] arrCellItem)
+        {
+            this.ArrCurrentState = arrCurrentState;
+
+            this.ArrCellItem = arrCellItem;
+
+            SetStoreData();
+        }
+
+        private void OnDisable()
+        {
+            KillTweenTimer();
+
+            if (tweenTimerHint != null)
+            {
+                tweenTimerHint.Kill();
+                tweenTimerHint = null;
+            }
+
+            rtfQuestionMark.DOKill();
+            rtfQuestionMark.localScale = Vector3.one;
+            IsPlaying = false;
+            CancelInvoke();
+            StopAllCoroutines();
+        }
+
+        private void GetStoreData()
+        {
+            var data = PlayerPrefs.GetString("storeData");
+
+            if (!string.IsNullOrEmpty(data))
+            {
+                Debug.Log(data.FromBase64());
+                currentStoreData = JsonUtility.FromJson<StoreData>(data.FromBase64());
+            }
+            else
+            {
+                currentStoreData = new StoreData();
+                PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+                return;
+
+            }
+
+            // A save that is not resumable is dropped, and a fresh StoreData is used for the next
+            // game.
+            if (!currentStoreData.NeedResume)
+            {
+                currentStoreData = new StoreData();
+                return;
+            }
+
+            MenuController.Instance.ResumeLastGame();
+            
+            // Load sounds
+            SoundManager.Instance.PlaySong("BGMusic");
+
+            // Load data
+            Score = currentStoreData.Score;
+            // Restored through the properties, so a stored negative turn count would set off the
+            // out-of-turns path during loading.
+            RemainTurn = currentStoreData.RemainTurn;
+            HintQuantity = currentStoreData.HintQuantity;
+            DLevel = currentStoreData.DLevel;
+            Level = currentStoreData.Level;
+            time = currentStoreData.Time;
+            idCurrentIconPack = currentStoreData.IDIconPack;
+            hintBonus = currentStoreData.HintBonus;
+            turnBonus = currentStoreData.TurnBonus;
+
+            ArrCellItem = currentStoreData.ArrCellItem;
+            ArrCurrentState = currentStoreData.ArrCurrentState;
+
+            // Restored so that resuming a game saved between levels moves straight to the next
+            // level.
+            isEndLevel = currentStoreData.IsEndLevel;
+
+            // Load panel game
+            objectRootMainGame.SetActive(true);
+
+            toggleSfx.isOn = IsMuteSfx;
+            toggleSong.isOn = IsMuteSong;
+
+            LeaderBoardManager.OnBtnRestart_Clicked = Restart;
+            LeaderBoardManager.OnBtnMenu_Clicked = BackToMenu;
+
+            SingletonBehaviour<ItemPanel>.Instance.HandleChangeIconPack(idCurrentIconPack);
+            SingletonBehaviour<ItemPanel>.Instance.ResumeLevel(ArrCurrentState, ArrCellItem);
+
+            // A resumed game always opens paused; the countdown restarts only on ResumeGame, from
+            // the restored time.
+            PauseGame();
+        }
+
+        private void SetStoreData()
+        {
+            // Only a game with a positive score is saved as resumable; at score 0 the snapshot is
+            // cleared, so a level with no matches yet cannot be resumed.
+            if (score > 0)
+            {
+                currentStoreData.NeedResume = true;
+                currentStoreData.Score = score;
+                currentStoreData.RemainTurn = remainTurn;
+                currentStoreData.HintQuantity = hintQuantity;
+                currentStoreData.DLevel = DLevel;
+                currentStoreData.Level = Level;
+                currentStoreData.Time = time;
+                currentStoreData.HintBonus = hintBonus;
+                currentStoreData.TurnBonus = turnBonus;
+                currentStoreData.ArrCellItem = ArrCellItem;
+                currentStoreData.ArrCurrentState = ArrCurrentState;
+                currentStoreData.IDIconPack = idCurrentIconPack;
+                currentStoreData.IsEndLevel = isEndLevel;
+            }
+            else
+            {
+                currentStoreData.ClearData();
+                currentStoreData.NeedResume = false;
+            }
+
+            // Called on every countdown tick, so PlayerPrefs is rewritten about once per frame
+            // while playing.
+            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+        }
+
+        public void StartGame(DifficultyLevel level)
+        {
+            SoundManager.Instance.PlaySong("BGMusic");
+
+            // The old save is cleared before the properties below run, because their setters write
+            // into currentStoreData.
+            currentStoreData.ClearData();
+            currentStoreData.NeedResume = false;
+            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+
+            // RemainTurn is set before Score, and Score = 0 keeps SetStoreData from marking this
+            // start resumable.
+            RemainTurn = 10;
+            Score = 0;
+
+            Level = 1;
+
+            DLevel = level;
+
+            objectRootMainGame.SetActive(true);
+            // The panel is activated before LoadNewLevel so the board's objects exist when
+            // ItemPanel builds the level.
+            LoadNewLevel();
+
+            toggleSfx.isOn = IsMuteSfx;
+            toggleSong.isOn = IsMuteSong;
+
+            LeaderBoardManager.OnBtnRestart_Clicked = Restart;
+            LeaderBoardManager.OnBtnMenu_Clicked = BackToMenu;
+        }
+
+        private void InitializeButton()
+        {
+            btnHome.onClick.AddListener(HandleBtnHome_Clicked);
+            btnExit.onClick.AddListener(HandleBtnExit_Clicked);
+            btnRestart.onClick.AddListener(HandleBtnRestart_Clicked);
+            btnPause.onClick.AddListener(HandleBtnPause_Clicked);
+            toggleSfx.onValueChanged.AddListener((isMute) => IsMuteSfx = isMute);
+            toggleSong.onValueChanged.AddListener((isMute) => IsMuteSong = isMute);
+            btnRank.onClick.AddListener(HandleBtnRank_Clicked);
+            btnHint.onClick.AddListener(HandleBtnHint_Clicked);
+            btnChangeIconPack.onClick.AddListener(HandleBtnChangeIconPack_Clicked);
+        }
+
+        private void HandleBtnChangeIconPack_Clicked()
+        {
+            // Save
+            idCurrentIconPack = (++idCurrentIconPack) % 5;
+            SingletonBehaviour<ItemPanel>.Instance.HandleChangeIconPack(idCurrentIconPack);
+            currentStoreData.IDIconPack = idCurrentIconPack;
+            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+
+        }
+
+        private Tween tweenTimerHint;
+
+        private void HandleBtnHint_Clicked()
+        {
+            // Any pending or running hint pulse is stopped first, so a click resets the 60 s idle
+            // timer.
+            if (tweenTimerHint != null)
+            {
+                tweenTimerHint.Kill();
+                tweenTimerHint = null;
+            }
+
+            rtfQuestionMark.DOKill();
+            rtfQuestionMark.localScale = Vector3.one;
+
+            SoundManager.Instance.PlaySfx("Clicked");
+            if (HintQuantity > 0)
+            {
+                HintQuantity--;
+                SingletonBehaviour<ItemPanel>.Instance.ShowHint();
+            }
+            else
+            {
+                // The hint is added only when the video finishes; AddMoreHint still ignores it
+                // past three bonuses.
+                UMController.Instance.ShowRewardedVideoAd(() => 
+                {
+                    AddMoreHint();
+                }, null);
+            }
+        }
+
+        private void HandleBtnRank_Clicked()
+        {
+            SoundManager.Instance.PlaySfx("Clicked");
+            Leaderboard.ShowHighScorePanel(false, DifficultyLevel.Difficult);
+        }
+
+        private void HandleBtnPause_Clicked()
+        {
+            SoundManager.Instance.PlaySfx("Clicked");
+
+            PauseGame();
+
+
+        }
+
+        private void HandleBtnRestart_Clicked()
+        {
+            SoundManager.Instance.PlaySfx("Clicked");
+
+            ShowPopupRestart();
+        }
+
+        private void HandleBtnExit_Clicked()
+        {
+            SoundManager.Instance.PlaySfx("Clicked");
+
+            ShowPopupQuitGame();
+        }
+
+        private void HandleBtnHome_Clicked()
+        {
+            SoundManager.Instance.PlaySfx("Clicked");
+
+            ShowPopupBackToMenu();
+        }
+
+        private void HandleMatchItemCorrect()
+        {
+            // Each matched pair gives 2 points times the difficulty multiplier, and the idle-hint
+            // timer restarts.
+            Score += 2 * Coefficient;
+
+            SetActiveTweenHint();
+        }
+
+        /// <summary>
+        /// Both branches use a turn; only a shuffle with turns left plays the shuffle sound.
+        /// </summary>
+        private void HandleChangeItems(bool isOutOfTurn)
+        {
+            if (isOutOfTurn)
+            {
+                RemainTurn--;
+            }
+            else
+            {
+ 
+                RemainTurn--;
+                SoundManager.Instance.PlaySfx("Random");
+            }
+        }
+
+        private void HandleEndLevel()
+        {
+            SoundManager.Instance.PlaySfx("Finish");
+            IsPlaying = false;
+
+            // The end-of-level flag is saved so a game left on the end-level popup moves on to the
+            // next level when resumed.
+            isEndLevel = true;
+            currentStoreData.IsEndLevel = isEndLevel;
+
+            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+
+            KillTweenTimer();
+
+            // Seconds left become bonus points: 250.7 s left on Medium gives (int)(250.7 * 2) =
+            // 501.
+            bonusScore = (int)(time * Coefficient);
+            // Level 7 is the last level. Leftover turns add 30 points each, times the multiplier:
+            // 3 turns on Difficult adds 3 * 4 * 30 = 360.
+            if (Level == 7)
+            {
+                bonusScore += remainTurn * Coefficient * 30;
+
+                Score += bonusScore;
+
+                Victory();
+            }
+            else
+            {
+                if (Level == 2 || Level == 4)
+                {
+                    // An ad is shown after levels 2 and 4 only, in addition to the end-level
+                    // popup.
+                    ShowAds();
+                }
+                ShowPopupEndLevel();
+            }
+
+        }
+
+        public void ShowAds()
+        {
+            // Random.Range with ints excludes the upper bound, so each ad type is picked about
+            // half the time.
+            int ran = Random.Range(0, 2);
+            if (ran == 0)
+            {
+                UMController.Instance.ShowInterstititalAd();
+            }
+            else
+            {
+                UMController.Instance.ShowRewardedVideoAd(null, null);
+            }
+        }
+
+        private void ShowPopupEndLevel()
+        {
+            PopupController.Instance.Initialize(string.Format("Completed level: {0}" +
+                                                                "\nBonus score: {1}",
+                                                                Level,
+                                                                bonusScore.ToString()), "Next level", string.Empty,
+                () =>
+                {
+                    LevelUp();
+                },
+                null);
+        }
+
+        private void ShowPopupBackToMenu()
+        {
+            PopupController.Instance.Initialize("Do you really want to back to Menu?",
+                GameConfigs.LABLE_YES, GameConfigs.LABLE_NO,
+                BackToMenu, null);
+        }
+
+        private void ShowPopupRestart()
+        {
+            PopupController.Instance.Initialize("Do you really want to Restart?",
+                GameConfigs.LABLE_YES, GameConfigs.LABLE_NO,
+                Restart, null);
+        }
+
+        private void ShowPopupQuitGame()
+        {
+            PopupController.Instance.Initialize("Do you really want to quit game?", GameConfigs.LABLE_YES, GameConfigs.LABLE_NO, MenuController.Instance.QuitGame, null);
+        }
+
+        private void ShowPopupMoreTurn()
+        {
+            // The timer and hint pulse stop while the extra-turn offer is open, so the level
+            // cannot time out behind the popup.
+            KillTweenTimer();
+            SetActiveTweenHint(false);
+
+            currentStoreData.NeedResume = false;
+            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            // Declining or a failed video both end the game.
+            PopupController.Instance.Initialize("Watch video to get one more turn?", GameConfigs.LABLE_YES, GameConfigs.LABLE_NO, WatchVideoToMoreTurn, GameOver);
+        }
+
+        private void ShowPopupLoseGame()
+        {
+            PopupController.Instance.Initialize("You Lose!!!\nYour score: " + Score.ToString(),
+                "Menu",
+                "Restart",
+                BackToMenu,
+                Restart);
+        }
+
+        private void ShowPopupWinGame()
+        {
+            PopupController.Instance.Initialize("You Win!!!\nYour score: " + Score.ToString(),
+                "Menu",
+                "Restart",
+                BackToMenu,
+                Restart);
+        }
+
+        private void ShowPopupPauseGame()
+        {
+            PopupController.Instance.Initialize("Paused...", "Resume", string.Empty,
+                ResumeGame, null);
+        }
+
+        private void BackToMenu()
+        {
+            KillTweenTimer();
+            IsPlaying = false;
+            currentStoreData.ClearData();
+            currentStoreData.NeedResume = false;
+            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            objectRootMainGame.SetActive(false);
+            MenuController.Instance.BackToMenu();
+        }
+
+        private void Victory()
+        {
+            currentStoreData.ClearData();
+            currentStoreData.NeedResume = false;
+            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+
+            // The win popup is shown only when CheckNewScore returns false; on true the
+            // leaderboard's own flow takes over, using the restart and menu callbacks set at game
+            // start.
+            if (!Leaderboard.CheckNewScore(score, DLevel))
+            {
+                ShowPopupWinGame();
+            }
+
+        }
+
+        private void WatchVideoToMoreTurn()
+        {
+            UMController.Instance.ShowRewardedVideoAd(AddMoreTurn, GameOver);
+        }
+
+        private void GameOver()
+        {
+            SoundManager.Instance.PlaySfx("GameOver");
+            IsPlaying = false;
+            KillTweenTimer();
+
+            currentStoreData.ClearData();
+            currentStoreData.NeedResume = false;
+            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            if (!Leaderboard.CheckNewScore(score, DLevel))
+            {
+                ShowPopupLoseGame();
+            }
+        }
+
+        private void AddMoreTurn()
+        {
+            SetActiveTweenHint();
+            // The countdown goes on from the time left, not a full 600 s, and exactly one turn is
+            // granted.
+            StartCountDown(time);
+            RemainTurn = 1;
+            // turnBonus is saved with NeedResume, so a resumed level still allows only one
+            // extra-turn offer.
+            turnBonus++;
+            currentStoreData.NeedResume = true;
+            currentStoreData.TurnBonus = turnBonus;
+            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            SingletonBehaviour<ItemPanel>.Instance.CheckCellsRemain();
+        }
+
+        private void LevelUp()
+        {
+            // The bonus is added only when moving on; on the last level it is added in
+            // HandleEndLevel instead.
+            Score += bonusScore;
+            // One turn is carried into each new level on top of those left.
+            RemainTurn++;
+            Level++;
+            
+            LoadNewLevel();
+        }
+
+        private void LoadNewLevel()
+        {
+
+            isPausing = false;
+            isEndLevel = false;
+            hintBonus = 0;
+            turnBonus = 0;
+            // Every level starts with two hints, a full 600 s countdown and the bonus counters
+            // reset.
+            HintQuantity = 2;
+            StartCountDown(600f);
+            SetActiveTweenHint();
+
+            SingletonBehaviour<ItemPanel>.Instance.LoadNewLevel(Level == 1);
+        }
+
+        public void PauseGame()
+        {
+            // Calling pause twice does nothing, so the popup and the hidden objects are not
+            // handled twice.
+            if (isPausing)
+            {
+                return;
+            }
+
+            SoundManager.Instance.PauseSong();
+            IsPlaying = false;
+            isPausing = true;
+            for (int i = 0; i < objectsHideWhenPausing.Length; i++)
+            {
+                objectsHideWhenPausing[i].SetActive(false);
+            }
+
+            KillTweenTimer();
+            SetActiveTweenHint(false);
+            ShowPopupPauseGame();
+        }
+
+        /// <summary>
+        /// This reads the label, not the count, so it is false only when the label is exactly "0";
+        /// while "+" is shown it stays true and the question mark still pulses.
+        /// </summary>
+        public bool CanGetHint => !txtHintQuantity.text.Equals("0");
+
+        public void AddMoreHint()
+        {
+            // Caps video-earned hints at three per level; later rewards are ignored.
+            if (hintBonus >= 3)
+            {
+                return;
+            }
+
+            hintBonus++;
+            HintQuantity++;
+        }
+
+        public void RefreshHintQuantity()
+        {
+            HintQuantity = hintQuantity;
+        }
+
+        public void ResumeGame()
+        {
+            if (!isPausing)
+            {
+                return;
+            }
+
+            PopupController.Instance.Close();
+            SoundManager.Instance.ResumeSong();
+            // Setting the property to its own value redraws the hint label, since whether a video
+            // is loaded may have changed while paused.
+            HintQuantity = hintQuantity;
+            IsPlaying = true;
+            isPausing = false;
+            for (int i = 0; i < objectsHideWhenPausing.Length; i++)
+            {
+                objectsHideWhenPausing[i].SetActive(true);
+            }
+            SetActiveTweenHint();
+            // Restarts the tween from the saved time; the old one was killed on pause.
+            StartCountDown(time);
+            // When paused on a finished level, resuming moves to the next level, and LoadNewLevel
+            // then restarts the countdown at 600 s.
+            if (isEndLevel)
+            {
+                LevelUp();
+            }
+        }
+
+        #region Count down timer
+        private Tween tweenTimer;
+
+        public void SetActiveTweenHint(bool isActive = true)
+        {
+            if (tweenTimerHint != null)
+            {
+                tweenTimerHint.Kill();
+                tweenTimerHint = null;
+            }
+
+            rtfQuestionMark.DOKill();
+            rtfQuestionMark.localScale = Vector3.one;
+
+            if (isActive)
+            {
+
+                // After 60 s with no match or hint, the question mark pulses without end (loops
+                // -1) until the next reset.
+                this.tweenTimerHint = DOVirtual.DelayedCall(60f, () => 
+                {
+                    if (CanGetHint)
+                    {
+                        rtfQuestionMark.DOScale(1.2f, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
+                    }
+                });
+            }
+
+        }
+
+        private void StartCountDown(float timeCountDown = 600f)
+        {
+            IsPlaying = true;
+            time = timeCountDown;
+            // The fill is always measured against 600 s, so an extra turn resumed from 120 s shows
+            // 0.2.
+            imgTimer.fillAmount = time / 600f;
+
+            KillTweenTimer();
+            // Counts down linearly, one unit per second of tween duration; reaching zero ends the
+            // game through GameOver.
+            tweenTimer = DOVirtual.Float(timeCountDown, 0, timeCountDown, (tmp) =>
+            {
+                time = tmp;
+                currentStoreData.Time = time;
+                imgTimer.fillAmount = time / 600f;
+                SetStoreData();
+            }).OnComplete(() => GameOver()).SetEase(Ease.Linear);
+        }
+
+        private void KillTweenTimer()
+        {
+            if (tweenTimer != null)
+            {
+                tweenTimer.Kill();
+                tweenTimer = null;
+            }
+        }
+
+        private void Restart()
+        {
+            SingletonBehaviour<MenuController>.Instance.ShowPanelStartNewGame();
+        }
+        #endregion
+    }
+}
