@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ZalbeVex.Common;
-using ZalbeVex.Common.Attributes;
 using ZalbeVex.DesignPattern;
 
 namespace ZalbeVex.Games.Pikachu

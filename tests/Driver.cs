@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using ZalbeVex.Games.Pikachu;
+using ZalbeVex.Scenes;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the start command does, on fresh PlayerPrefs, and drives it with the typed
+/// commands. Every script error fails the test.
+/// </summary>
+public static class Driver
+{
+    /// <summary>A first launch, with a new PlayerPrefs file.</summary>
+    public static string Launch()
+    {
+        if (!EngineLoop.HasQuit && Game != null) Do("quit");
+        Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json"));
+        return Relaunch();
+    }
+
+    /// <summary>Quits if still running, and starts the program again on the same PlayerPrefs file.</summary>
+    public static string Relaunch()
+    {
+        if (!EngineLoop.HasQuit && Game != null) Do("quit");
+        // The scripts' and the plug-in's static callbacks belong to the process, not to one launch.
+        foreach (var type in new[] { typeof(ItemPanel), typeof(GoogleMobileAd) }.SelectMany(t => t.Assembly.GetTypes()))
+            foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !type.Name.Contains('<') && !type.ContainsGenericParameters) field.SetValue(null, null);
+        GoogleMobileAd.CloseNextVideoWithoutReward = false;
+        EngineLoop.Errors.Clear();
+        GameScene.Load();
+        EngineLoop.Wait(EngineLoop.Moment);
+        Assert.Empty(EngineLoop.Errors);
+        return EngineLoop.Screen();
+    }
+
+    /// <summary>Runs typed commands (none: lets a moment pass) and returns the screen after the last.</summary>
+    public static string Do(params string[] commands)
+    {
+        foreach (var command in commands.DefaultIfEmpty("")) Assert.Null(EngineLoop.Execute(command));
+        Assert.Empty(EngineLoop.Errors);
+        return EngineLoop.HasQuit ? "" : EngineLoop.Screen();
+    }
+
+    /// <summary>What the screen shows after "NAME: ", or null.</summary>
+    public static string Field(string screen, string name) =>
+        screen.Split('\n').Select(line => line.Trim()).FirstOrDefault(line => line.StartsWith(name + ": "))?.Substring(name.Length + 2);
+
+    public static MainGameController Game => MainGameController.Instance;
+    public static ItemPanel Board => ItemPanel.Instance;
+    public static CellPanel Cell(int x, int y) => Board.CellItem[x + y * 16];
+
+    /// <summary>
+    /// Deals a board by hand: icon(x, y) gives each cell's icon, or null to clear it. The base pattern
+    /// i % 36 leaves no pair that can be joined.
+    /// </summary>
+    public static void Arrange(Func<int, int, int?> icon)
+    {
+        for (int i = 0; i < 144; i++)
+        {
+            var cell = Board.CellItem[i];
+            var id = icon(i % 16, i / 16);
+            cell.CellDeactived = id == null;
+            cell.UpdateSprite(id ?? 0);
+        }
+    }
+
+    public static int Stuck(int x, int y) => (x + y * 16) % 36;
+
+    /// <summary>Taps two cells and returns how many points the line drawn between them has (0 for none).</summary>
+    public static int Link(int ax, int ay, int bx, int by)
+    {
+        var line = UnityEngine.Object.FindObjectOfType<LineRenderer>();
+        EngineLoop.Click(Cell(ax, ay).GetComponent<Button>());
+        EngineLoop.Click(Cell(bx, by).GetComponent<Button>());
+        int points = line.enabled ? line.positionCount : 0;
+        Do("wait 0");
+        return points;
+    }
+
+    public static void NewGame(string difficulty = "btnEasy")
+    {
+        Launch();
+        Do("click btnNewGame", "click " + difficulty);
+    }
+}
