@@ -73,15 +73,25 @@ public static class Driver
 
     public static int Stuck(int x, int y) => (x + y * 16) % 36;
 
-    /// <summary>Taps two cells and returns how many points the line drawn between them has (0 for none).</summary>
-    public static int Link(int ax, int ay, int bx, int by)
+    /// <summary>Taps two cells; returns how many points the line drawn between them has (0 for none)
+    /// and the screen once the match is done.</summary>
+    public static (int points, string screen) Link(int ax, int ay, int bx, int by)
     {
         var line = UnityEngine.Object.FindObjectOfType<LineRenderer>();
         EngineLoop.Click(Cell(ax, ay).GetComponent<Button>());
         EngineLoop.Click(Cell(bx, by).GetComponent<Button>());
-        int points = line.enabled ? line.positionCount : 0;
-        Do("wait 0");
-        return points;
+        return (line.enabled ? line.positionCount : 0, Do());
+    }
+
+    /// <summary>A launch that finds the three score tables filled with ten entries each, from top down
+    /// by tens.</summary>
+    public static void FillTables(int top)
+    {
+        Launch();
+        var table = Enumerable.Range(0, 10).Select(i => new UserData { Username = "P" + i, Score = top - 10 * i }).ToList();
+        var tables = new ListUserData { Data = table, DataMedium = table, DataEasy = table };
+        PlayerPrefs.SetString("HighScore", JsonUtility.ToJson(tables).ToBase64());
+        Relaunch();
     }
 
     public static void NewGame(string difficulty = "btnEasy")

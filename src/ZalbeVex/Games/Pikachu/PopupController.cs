@@ -98,24 +98,25 @@ namespace ZalbeVex.Games.Pikachu
         }
 
         /// <summary>
-        /// The callback runs before Close, so it may read the popup state; Close then clears both
-        /// callbacks and labels.
+        /// Close clears both callbacks and labels before the chosen callback runs, so the callback may
+        /// open the next popup.
         /// </summary>
         private void HandleBtnRight_Clicked()
         {
-            if (onClickBtnRight != null)
-                onClickBtnRight();
+            var onClick = onClickBtnRight;
             SoundManager.Instance.PlaySfx("Clicked", false);
             Close();
+            if (onClick != null)
+                onClick();
         }
 
         private void HandleBtnLeft_Clicked()
         {
-            if (onClickBtnLeft != null)
-                onClickBtnLeft();
+            var onClick = onClickBtnLeft;
             SoundManager.Instance.PlaySfx("Clicked", false);
-
             Close();
+            if (onClick != null)
+                onClick();
         }
     }
 }
