@@ -109,10 +109,12 @@ public static class GoogleMobileAd
     public static GoogleMobileAdBanner CreateAdBanner(TextAnchor anchor, GADBannerSize size) =>
         new GoogleMobileAdBanner(++Network.banners, anchor, size);
 
+    /// <summary>The ad loads on the next frame and the game hears of it on the frame after, so ads
+    /// requested together are all loaded before the first is announced.</summary>
     public static void LoadInterstitialAd() => Network.Later(() =>
     {
         Network.interstitialLoaded = true;
-        OnInterstitialLoaded?.Invoke();
+        Network.Later(() => OnInterstitialLoaded?.Invoke());
     });
 
     /// <summary>Shows the loaded interstitial for a while, then closes it; without one nothing shows.</summary>
@@ -135,7 +137,7 @@ public static class GoogleMobileAd
     public static void LoadRewardedVideo() => Network.Later(() =>
     {
         Network.videoLoaded = true;
-        OnRewardedVideoLoaded?.Invoke();
+        Network.Later(() => OnRewardedVideoLoaded?.Invoke());
     });
 
     /// <summary>Plays the loaded video to its end, rewards, then closes; without one nothing shows.</summary>
