@@ -52,7 +52,6 @@ public enum GADBannerSize { SMART_BANNER }
 public class GoogleMobileAdBanner
 {
     internal readonly GameObject view;
-    public bool IsLoaded { get; private set; }
     public bool ShowOnLoad = true;
     public event Action<GoogleMobileAdBanner> OnLoadedAction = delegate { };
     /// <summary>Raised when the player opens the banner's ad; nobody taps ads here.</summary>
@@ -70,7 +69,6 @@ public class GoogleMobileAdBanner
     /// <summary>Loads a new ad into the banner.</summary>
     public void Refresh() => AdNetwork.Instance.Later(() =>
     {
-        IsLoaded = true;
         if (ShowOnLoad) Show();
         OnLoadedAction(this);
     });

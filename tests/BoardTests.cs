@@ -168,6 +168,7 @@ public class BoardTests
         Assert.Contains("[btnRight: Restart]", screen);
         Assert.Contains("GameOver", screen);
         Assert.Contains("[btnMedium]", Do("click btnRight"));
+        Assert.Contains("[btnNewGame]", Relaunch());
     }
 
     static void ArrangeLastPair() => Arrange((x, y) => y == 4 && (x == 3 || x == 4) ? 5 : null);
@@ -204,5 +205,6 @@ public class BoardTests
         var content = Field(Do("cell 3 4", "cell 4 4"), "txtContent");
         Assert.StartsWith("You Win!!! / Your score: ", content);
         Assert.InRange(int.Parse(content.Split(": ").Last()), 4 + 590 * 2 + 10 * 2 * 30, 4 + 600 * 2 + 10 * 2 * 30);
+        Assert.Contains("[btnNewGame]", Relaunch());
     }
 }
