@@ -57,18 +57,23 @@ public class GoogleMobileAdBanner
     /// <summary>Raised when the player opens the banner's ad; nobody taps ads here.</summary>
     public event Action<GoogleMobileAdBanner> OnOpenedAction = delegate { };
 
+    readonly string place;
+    int ads;
+
     internal GoogleMobileAdBanner(int id, TextAnchor anchor, GADBannerSize size)
     {
-        view = AdNetwork.Panel("banner" + id, $"ad banner {id} ({anchor}, {size})");
+        place = $"({anchor}, {size})";
+        view = AdNetwork.Panel("banner" + id, "");
         Refresh();
     }
 
     public void Show() => view.SetActive(true);
     public void Hide() => view.SetActive(false);
 
-    /// <summary>Loads a new ad into the banner.</summary>
+    /// <summary>Loads a new ad into the banner; the screen counts the ads it has had.</summary>
     public void Refresh() => AdNetwork.Instance.Later(() =>
     {
+        view.GetComponent<Text>().text = $"ad {++ads} {place}";
         if (ShowOnLoad) Show();
         OnLoadedAction(this);
     });

@@ -10,9 +10,11 @@ public class AdTests
         string.Join(",", screen.Split('\n').Where(line => line.StartsWith("banner")).Select(line => line.Substring(0, 7)));
 
     [Fact]
-    public void ABannerShowsOutsidePlayAndTheTwoBannersTakeTurns()
+    public void ABannerShowsOutsidePlayRefreshesAndTheTwoBannersTakeTurns()
     {
         Assert.Equal("banner1", Banners(Launch()));
+        Assert.StartsWith("ad 1 ", Field(Do("wait 59"), "banner1"));
+        Assert.StartsWith("ad 2 ", Field(Do("wait 1"), "banner1"));
         Do("click btnNewGame", "click btnEasy");
         Assert.Equal("", Banners(Do("wait 30")));
         // Pausing shows a banner twice, once as play stops and once under the popup: each banner once.
