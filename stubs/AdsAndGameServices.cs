@@ -125,16 +125,7 @@ public static class GoogleMobileAd
     {
         if (!Network.interstitialLoaded) return;
         Network.interstitialLoaded = false;
-        Network.Later(() =>
-        {
-            Network.interstitial.SetActive(true);
-            OnInterstitialOpened?.Invoke();
-            Network.Later(() =>
-            {
-                Network.interstitial.SetActive(false);
-                OnInterstitialClosed?.Invoke();
-            }, AdNetwork.AdSeconds);
-        });
+        Play(Network.interstitial, () => OnInterstitialOpened?.Invoke(), () => OnInterstitialClosed?.Invoke());
     }
 
     public static void LoadRewardedVideo() => Network.Later(() =>
@@ -150,18 +141,24 @@ public static class GoogleMobileAd
         Network.videoLoaded = false;
         bool reward = !CloseNextVideoWithoutReward;
         CloseNextVideoWithoutReward = false;
-        Network.Later(() =>
+        Play(Network.video, () => OnRewardedVideoAdOpened?.Invoke(), () =>
         {
-            Network.video.SetActive(true);
-            OnRewardedVideoAdOpened?.Invoke();
-            Network.Later(() =>
-            {
-                if (reward) OnRewarded?.Invoke("reward", 1);
-                Network.video.SetActive(false);
-                OnRewardedVideoAdClosed?.Invoke();
-            }, AdNetwork.AdSeconds);
+            if (reward) OnRewarded?.Invoke("reward", 1);
+            OnRewardedVideoAdClosed?.Invoke();
         });
     }
+
+    /// <summary>Opens the ad on the next frame and closes it AdSeconds later.</summary>
+    static void Play(GameObject view, Action opened, Action closed) => Network.Later(() =>
+    {
+        view.SetActive(true);
+        opened();
+        Network.Later(() =>
+        {
+            view.SetActive(false);
+            closed();
+        }, AdNetwork.AdSeconds);
+    });
 }
 
 public enum UM_ConnectionState { DISCONNECTED, CONNECTING, CONNECTED, FAILED }
