@@ -112,13 +112,7 @@ public static class GoogleMobileAd
     public static GoogleMobileAdBanner CreateAdBanner(TextAnchor anchor, GADBannerSize size) =>
         new GoogleMobileAdBanner(++Network.banners, anchor, size);
 
-    /// <summary>The ad loads on the next frame and the game hears of it on the frame after, so ads
-    /// requested together are all loaded before the first is announced.</summary>
-    public static void LoadInterstitialAd() => Network.Later(() =>
-    {
-        Network.interstitialLoaded = true;
-        Network.Later(() => OnInterstitialLoaded?.Invoke());
-    });
+    public static void LoadInterstitialAd() => Load(() => Network.interstitialLoaded = true, () => OnInterstitialLoaded?.Invoke());
 
     /// <summary>Shows the loaded interstitial for a while, then closes it; without one nothing shows.</summary>
     public static void ShowInterstitialAd()
@@ -128,11 +122,7 @@ public static class GoogleMobileAd
         Play(Network.interstitial, () => OnInterstitialOpened?.Invoke(), () => OnInterstitialClosed?.Invoke());
     }
 
-    public static void LoadRewardedVideo() => Network.Later(() =>
-    {
-        Network.videoLoaded = true;
-        Network.Later(() => OnRewardedVideoLoaded?.Invoke());
-    });
+    public static void LoadRewardedVideo() => Load(() => Network.videoLoaded = true, () => OnRewardedVideoLoaded?.Invoke());
 
     /// <summary>Plays the loaded video to its end, rewards, then closes; without one nothing shows.</summary>
     public static void ShowRewardedVideo()
@@ -147,6 +137,14 @@ public static class GoogleMobileAd
             OnRewardedVideoAdClosed?.Invoke();
         });
     }
+
+    /// <summary>The ad loads on the next frame and the game hears of it on the frame after, so ads
+    /// requested together are all loaded before the first is announced.</summary>
+    static void Load(Action loaded, Action announced) => Network.Later(() =>
+    {
+        loaded();
+        Network.Later(announced);
+    });
 
     /// <summary>Opens the ad on the next frame and closes it AdSeconds later.</summary>
     static void Play(GameObject view, Action opened, Action closed) => Network.Later(() =>
