@@ -9,6 +9,9 @@ public class AdTests
     static string Banners(string screen) =>
         string.Join(",", screen.Split('\n').Where(line => line.StartsWith("banner")).Select(line => line.Substring(0, 7)));
 
+    /// <summary>An interstitial or a rewarded video is on the screen.</summary>
+    static bool ShowsAnAd(string screen) => screen.Contains("interstitial:") || screen.Contains("rewardedVideo:");
+
     [Fact]
     public void ABannerShowsOutsidePlayRefreshesAndTheTwoBannersTakeTurns()
     {
@@ -26,8 +29,8 @@ public class AdTests
     public void EveryFourthLaunchShowsAnAdAtStart()
     {
         foreach (var screen in new[] { Launch(), Relaunch(), Relaunch() })
-            Assert.DoesNotContain("interstitial:", screen.Replace("rewardedVideo:", "interstitial:"));
-        Assert.Contains("interstitial:", Relaunch().Replace("rewardedVideo:", "interstitial:"));
+            Assert.False(ShowsAnAd(screen));
+        Assert.True(ShowsAnAd(Relaunch()));
         Assert.Equal(0, PlayerPrefs.GetInt("GAMEAWAKE_COUNT"));
     }
 
@@ -39,10 +42,10 @@ public class AdTests
     {
         NewGame();
         Game.Level = level;
-        Arrange((x, y) => y == 4 && (x == 3 || x == 4) ? 5 : null);
-        var screen = Do("cell 3 4", "cell 4 4").Replace("rewardedVideo:", "interstitial:");
+        ArrangeLastPair();
+        var screen = Do("cell 3 4", "cell 4 4");
         Assert.Contains("Completed level: " + level, screen);
-        Assert.Equal(ad, screen.Contains("interstitial:"));
+        Assert.Equal(ad, ShowsAnAd(screen));
     }
 
     [Fact]
@@ -52,7 +55,7 @@ public class AdTests
         Do("click btnNewGame", "click btnEasy");
         Assert.True(UMController.Instance.IsRewardVideoLoaded);
         Game.RemainTurn = 0;
-        Arrange((x, y) => y == 4 && x == 8 ? 35 : Stuck(x, y));
+        ArrangeStuck();
         Do("cell 7 4", "cell 8 4");
         GoogleMobileAd.CloseNextVideoWithoutReward = true;
         var screen = Do("click btnLeft", "wait 3");

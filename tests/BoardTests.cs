@@ -71,9 +71,6 @@ public class BoardTests
         Assert.Equal(icons, Board.CellItem.Where(cell => !cell.CellDeactived).Select(cell => cell.ItemIndex).OrderBy(i => i));
     }
 
-    /// <summary>The pattern i % 36 with (7,4) and (8,4) made a pair: once they are cleared nothing can be joined.</summary>
-    static void ArrangeStuck() => Arrange((x, y) => y == 4 && x == 8 ? 35 : Stuck(x, y));
-
     [Fact]
     public void AStuckBoardIsReshuffledForATurn()
     {
@@ -131,8 +128,7 @@ public class BoardTests
         Assert.Equal("1", Field(screen, "txtHintQuantity"));
         Assert.All(Board.HintItems, cell => Assert.True(cell.ImgFrame.enabled));
         Assert.Equal(2, Board.CellItem.Count(cell => cell.ImgFrame.enabled));
-        var (a, b) = (Board.HintItems[0].Coordinates, Board.HintItems[1].Coordinates);
-        Assert.Equal("2", Field(Do($"cell {a.x} {a.y}", $"cell {b.x} {b.y}"), "txtScore"));
+        Assert.Equal("2", Field(MatchHint(), "txtScore"));
         Assert.DoesNotContain("rtfQuestionMark", Do("wait 59"));
         Assert.Contains("rtfQuestionMark: scale", Do("wait 1"));
 
@@ -170,8 +166,6 @@ public class BoardTests
         Assert.Contains("[btnMedium]", Do("click btnRight"));
         Assert.Contains("[btnNewGame]", Relaunch());
     }
-
-    static void ArrangeLastPair() => Arrange((x, y) => y == 4 && (x == 3 || x == 4) ? 5 : null);
 
     [Fact]
     public void AClearedBoardEndsTheLevelWithItsBonus()

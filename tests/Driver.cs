@@ -73,6 +73,19 @@ public static class Driver
 
     public static int Stuck(int x, int y) => (x + y * 16) % 36;
 
+    /// <summary>The pattern i % 36 with (7,4) and (8,4) made a pair: once they are cleared nothing can be joined.</summary>
+    public static void ArrangeStuck() => Arrange((x, y) => y == 4 && x == 8 ? 35 : Stuck(x, y));
+
+    /// <summary>Only (3,4) and (4,4) are left, a pair.</summary>
+    public static void ArrangeLastPair() => Arrange((x, y) => y == 4 && (x == 3 || x == 4) ? 5 : null);
+
+    /// <summary>Taps the two cells of the hint pair; returns the screen after.</summary>
+    public static string MatchHint()
+    {
+        var (a, b) = (Board.HintItems[0].Coordinates, Board.HintItems[1].Coordinates);
+        return Do($"cell {a.x} {a.y}", $"cell {b.x} {b.y}");
+    }
+
     /// <summary>Taps two cells; returns how many points the line drawn between them has (0 for none)
     /// and the screen once the match is done.</summary>
     public static (int points, string screen) Link(int ax, int ay, int bx, int by)

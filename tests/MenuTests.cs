@@ -26,9 +26,9 @@ public class MenuTests
         Assert.DoesNotContain("toggleSfx", Do("click btnConfirmSetting"));
         Assert.Contains("sfxSource played: Clicked (muted)", Do("click btnNewGame"));
 
-        var screen = Relaunch();
+        Relaunch();
         Assert.Contains("[toggleSfx: on]", Do("click btnSetting"));
-        screen = Do("click btnConfirmSetting", "click btnNewGame", "click btnEasy");
+        var screen = Do("click btnConfirmSetting", "click btnNewGame", "click btnEasy");
         Assert.Contains("[toggleSfx: on]", screen);
         Assert.Contains("[toggleSong: off]", screen);
         Assert.Contains("songSource: BGMusic playing (muted)", Do("click toggleSong"));
@@ -99,9 +99,7 @@ public class MenuTests
     public void RestartAsksThenDealsANewGameFromTheDifficultyChoice()
     {
         NewGame();
-        Board.HintItems[0].HandlePointerDown();
-        Board.HintItems[1].HandlePointerDown();
-        Assert.Equal("2", Field(Do(), "txtScore"));
+        Assert.Equal("2", Field(MatchHint(), "txtScore"));
         var screen = Do("click btnRestart");
         Assert.Contains("txtContent: Do you really want to Restart?", screen);
         screen = Do("click btnLeft");

@@ -6,12 +6,6 @@ using static Driver;
 
 public class SaveTests
 {
-    static string MatchHint()
-    {
-        var (a, b) = (Board.HintItems[0].Coordinates, Board.HintItems[1].Coordinates);
-        return Do($"cell {a.x} {a.y}", $"cell {b.x} {b.y}");
-    }
-
     [Fact]
     public void AGameInPlayIsResumedPausedAtTheNextStart()
     {
@@ -45,7 +39,7 @@ public class SaveTests
     public void AGameSavedAtTheLevelEndResumesIntoTheNextLevel()
     {
         NewGame();
-        Arrange((x, y) => y == 4 && (x == 3 || x == 4) ? 5 : null);
+        ArrangeLastPair();
         Assert.Contains("Completed level: 1", Do("cell 3 4", "cell 4 4"));
         Relaunch();
         var screen = Do("click btnLeft");

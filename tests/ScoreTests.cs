@@ -35,8 +35,7 @@ public class ScoreTests
     public void ANewHighScoreIsEnteredUnderTheSavedNameAndKept()
     {
         NewGame();
-        var (a, b) = (Board.HintItems[0].Coordinates, Board.HintItems[1].Coordinates);
-        Do($"cell {a.x} {a.y}", $"cell {b.x} {b.y}");
+        MatchHint();
         var screen = Do("wait 600");
         Assert.Equal("2", Field(screen, "TxtScore"));
         Assert.Equal("[PikaPika]", Field(screen, "InputUsername"));
@@ -76,8 +75,8 @@ public class ScoreTests
     public void ScoresGoToTheOnlineLeaderboardAndTheRankingButtonShowsIt()
     {
         NewGame("btnDifficult");
-        var (a, b) = (Board.HintItems[0].Coordinates, Board.HintItems[1].Coordinates);
-        Do($"cell {a.x} {a.y}", $"cell {b.x} {b.y}", "wait 600", "click BtnConfirmNewScore", "wait 3");
+        MatchHint();
+        Do("wait 600", "click BtnConfirmNewScore", "wait 3");
         var screen = Do("click BtnGoogleRanking");
         Assert.Equal("leaderboards: LeaderBoard_Hard local-player 8", Field(screen, "leaderboardsUI"));
 
