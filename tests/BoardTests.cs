@@ -141,14 +141,15 @@ public class BoardTests
     public void VideosAddAtMostThreeHintsALevel()
     {
         NewGame();
-        Do("click btnHint", "click btnHint");
+        var screen = Do("click btnHint", "click btnHint");
         for (int i = 0; i < 3; i++)
         {
+            Assert.Equal("+", Field(screen, "txtHintQuantity"));
             Assert.Equal("1", Field(Do("click btnHint", "wait 3"), "txtHintQuantity"));
-            Do("click btnHint");
+            screen = Do("click btnHint");
         }
-        Assert.Equal("+", Field(Do("click btnHint", "wait 3"), "txtHintQuantity"));
-        Assert.Equal(0, Game.HintQuantity);
+        Assert.Equal("0", Field(screen, "txtHintQuantity"));
+        Assert.Contains("[btnHint] (off)", screen);
     }
 
     [Fact]

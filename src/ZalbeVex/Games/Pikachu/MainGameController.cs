@@ -85,14 +85,14 @@ namespace ZalbeVex.Games.Pikachu
                 hintQuantity = value;
                 currentStoreData.HintQuantity = value;
 
-                // Hints can be topped up by video at most three times per level; hintBonus above 3
-                // disables the button whatever the count.
+                // Hints can be topped up by video at most three times per level, so a video is
+                // offered at zero hints only while hintBonus is below 3.
                 if (HintQuantity > 0 && hintBonus <= 3)
                 {
                     txtHintQuantity.text = hintQuantity.ToString();
                     btnHint.interactable = true;
                 }
-                else if (HintQuantity == 0 && hintBonus <= 3 && UMController.Instance.IsRewardVideoLoaded)
+                else if (HintQuantity == 0 && hintBonus < 3 && UMController.Instance.IsRewardVideoLoaded)
                 {
                     txtHintQuantity.text = "+";
                     btnHint.interactable = true;
@@ -468,8 +468,7 @@ namespace ZalbeVex.Games.Pikachu
             }
             else
             {
-                // The hint is added only when the video finishes; AddMoreHint still ignores it
-                // past three bonuses.
+                // The hint is added only when the video finishes.
                 UMController.Instance.ShowRewardedVideoAd(() => 
                 {
                     AddMoreHint();
