@@ -54,8 +54,7 @@ public class GoogleMobileAdBanner
     internal readonly GameObject view;
     public bool ShowOnLoad = true;
     public event Action<GoogleMobileAdBanner> OnLoadedAction = delegate { };
-    /// <summary>Raised when the player opens the banner's ad; nobody taps ads here.</summary>
-    public event Action<GoogleMobileAdBanner> OnOpenedAction = delegate { };
+    public event Action<GoogleMobileAdBanner> OnFailedLoadingAction = delegate { };
 
     readonly string place;
     int ads;
@@ -73,6 +72,12 @@ public class GoogleMobileAdBanner
     /// <summary>Loads a new ad into the banner; the screen counts the ads it has had.</summary>
     public void Refresh() => AdNetwork.Instance.Later(() =>
     {
+        if (GoogleMobileAd.FailNextBannerLoad)
+        {
+            GoogleMobileAd.FailNextBannerLoad = false;
+            OnFailedLoadingAction(this);
+            return;
+        }
         view.GetComponent<Text>().text = $"ad {++ads} {place}";
         if (ShowOnLoad) Show();
         OnLoadedAction(this);
@@ -104,6 +109,9 @@ public static class GoogleMobileAd
 
     /// <summary>Set by a test's own call: the next rewarded video closes without a reward.</summary>
     public static bool CloseNextVideoWithoutReward;
+
+    /// <summary>Set by a test's own call: the next banner load fails.</summary>
+    public static bool FailNextBannerLoad;
 
     static AdNetwork Network => AdNetwork.Instance;
 

@@ -16,13 +16,25 @@ public class AdTests
     public void ABannerShowsOutsidePlayRefreshesAndTheTwoBannersTakeTurns()
     {
         Assert.Equal("banner1", Banners(Launch()));
-        Assert.StartsWith("ad 1 ", Field(Do("wait 59"), "banner1"));
+        Assert.StartsWith("ad 1 ", Field(Do("wait 59"), "banner2"));
         Assert.StartsWith("ad 2 ", Field(Do("wait 1"), "banner1"));
+        Assert.StartsWith("ad 2 ", Field(Do("wait 30"), "banner2"));
         Do("click btnNewGame", "click btnEasy");
         Assert.Equal("", Banners(Do("wait 30")));
-        // Pausing shows a banner twice, once as play stops and once under the popup: each banner once.
-        Assert.Equal("banner1,banner2", Banners(Do("click btnPause")));
+        // Pausing shows a banner twice, once as play stops and once under the popup; one stays.
+        Assert.Equal("banner2", Banners(Do("click btnPause")));
         Assert.Equal("", Banners(Do("click btnLeft")));
+    }
+
+    [Fact]
+    public void AFailedBannerLoadIsTriedAgainAfterTheRefreshPeriod()
+    {
+        Launch();
+        // banner2's first load, half a period after the start, fails; it loads a period later and
+        // shows on its next turn.
+        GoogleMobileAd.FailNextBannerLoad = true;
+        Do("wait 60");
+        Assert.StartsWith("ad 1 ", Field(Do("wait 60"), "banner2"));
     }
 
     [Fact]

@@ -33,6 +33,7 @@ public static class Driver
             foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !type.Name.Contains('<') && !type.ContainsGenericParameters) field.SetValue(null, null);
         GoogleMobileAd.CloseNextVideoWithoutReward = false;
+        GoogleMobileAd.FailNextBannerLoad = false;
         EngineLoop.Errors.Clear();
         GameScene.Load();
         EngineLoop.Wait(EngineLoop.Moment);

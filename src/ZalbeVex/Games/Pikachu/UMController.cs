@@ -109,15 +109,13 @@ namespace ZalbeVex.Games.Pikachu
         private void OnLoadedAction(GoogleMobileAdBanner banner)
         {
             ShowAdsBanner(!MainGameController.Instance.IsPlaying);
-            StartCoroutine(RefreshBanner());
+            StartCoroutine("RefreshBanner", banner);
         }
         private void RequestBanner()
         {
             banner1 = GoogleMobileAd.CreateAdBanner(anchorBanner, sizeBanner);
             banner1.ShowOnLoad = false;
-            // This is hooked to the opened event, not a failure event, so opening a banner also
-            // schedules a refresh.
-            banner1.OnOpenedAction += OnFailedLoadingAction;
+            banner1.OnFailedLoadingAction += OnFailedLoadingAction;
             banner1.OnLoadedAction += OnLoadedAction;
             // The second banner is created half a refresh period later so the two alternate
             // instead of loading together; until then ShowBanner only uses banner1.
@@ -125,7 +123,7 @@ namespace ZalbeVex.Games.Pikachu
             {
                 banner2 = GoogleMobileAd.CreateAdBanner(anchorBanner, sizeBanner);
                 banner2.ShowOnLoad = false;
-                banner2.OnOpenedAction += OnFailedLoadingAction;
+                banner2.OnFailedLoadingAction += OnFailedLoadingAction;
                 banner2.OnLoadedAction += OnLoadedAction;
             });
         }
@@ -139,8 +137,8 @@ namespace ZalbeVex.Games.Pikachu
         }
 
         /// <summary>
-        /// Alternates banners when both exist: even counts show banner1, odd show banner2. The
-        /// count rises only when a banner is actually shown.
+        /// Alternates banners when both exist, one on screen at a time: even counts show banner1,
+        /// odd show banner2. The count rises only when a banner is actually shown.
         /// </summary>
         private void ShowBanner()
         {
@@ -164,6 +162,7 @@ namespace ZalbeVex.Games.Pikachu
                 return;
 
             idBannerShow++;
+            HideBanner();
             bannerShow.Show();
         }
 
@@ -178,17 +177,16 @@ namespace ZalbeVex.Games.Pikachu
 
         private void OnFailedLoadingAction(GoogleMobileAdBanner obj)
         {
-            StartCoroutine(RefreshBanner());
+            StartCoroutine("RefreshBanner", obj);
         }
 
         /// <summary>
-        /// Waits one full refresh period and then refreshes only banner1, whichever banner
-        /// triggered it.
+        /// Waits one full refresh period and then refreshes the banner that triggered it.
         /// </summary>
-        private IEnumerator RefreshBanner()
+        private IEnumerator RefreshBanner(GoogleMobileAdBanner banner)
         {
             yield return new WaitForSeconds(timeToRefreshBanner);
-            banner1.Refresh();
+            banner.Refresh();
         }
 
         // Interstitials 
@@ -257,8 +255,8 @@ namespace ZalbeVex.Games.Pikachu
             {
                 actionCallBackRewardVideo();
                 actionCallBackRewardVideo = null;
-                actionCallBackRewardFail = null;
             }
+            actionCallBackRewardFail = null;
         }
 
         void HandleOnRewardVideoOpened()
@@ -314,7 +312,7 @@ namespace ZalbeVex.Games.Pikachu
         private void RemoveAds()
         {
             banner1.Hide();
-            StopCoroutine(RefreshBanner());
+            StopCoroutine("RefreshBanner");
         }
 
         #region ads awake
