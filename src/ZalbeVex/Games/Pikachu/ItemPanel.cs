@@ -461,7 +461,7 @@ namespace ZalbeVex.Games.Pikachu
                     CellItem[listCell[i]].CellDeactived = false;
                     CellItem[listCell[i]].UpdateSprite(isRandom);
                     itemInitialized.Add(isRandom);
-                    isRandom = ++isRandom % (availableItem - 1);
+                    isRandom = ++isRandom % availableItem;
                 }
             }
         }

@@ -449,9 +449,8 @@ namespace ZalbeVex.Games.Pikachu
         [ContextMenu("Destroy children")]
         private void DestroyChildren()
         {
-            // Destroy is deferred during play, so children stay in place and indexing by position
-            // reaches every child.
-            for (int index = 0; index < RectTFList.childCount; index++)
+            // Runs from the last child down, so a child removed at once shifts none still to visit.
+            for (int index = RectTFList.childCount - 1; index >= 0; index--)
             {
                 if (Application.isPlaying)
                     Destroy(RectTFList.GetChild(index).gameObject);
