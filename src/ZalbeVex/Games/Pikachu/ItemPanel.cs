@@ -61,7 +61,7 @@ namespace ZalbeVex.Games.Pikachu
         private void ReArrangeAsCurrentLevel(CellPanel cell)
         {
             // Levels 1, 8 and any unlisted level leave cleared cells in place.
-            switch (SingletonBehaviour<MainGameController>.Instance.Level)
+            switch (MainGameController.Instance.Level)
             {
                 //Di chuyển lên trên khi hết lượt
                 case 1:
@@ -437,7 +437,7 @@ namespace ZalbeVex.Games.Pikachu
             int availableItem = CellItem[0].CurrentSprsItem.Length;
 
             // Lists under 15 cells always take uniform random icons, whatever the difficulty.
-            if (SingletonBehaviour<MainGameController>.Instance.DLevel == DifficultyLevel.Easy || listCell.Count < 15)
+            if (MainGameController.Instance.DLevel == DifficultyLevel.Easy || listCell.Count < 15)
             {
                 for (int i = 0; i < listCell.Count; i++)
                 {
@@ -447,14 +447,14 @@ namespace ZalbeVex.Games.Pikachu
                     itemInitialized.Add(isRandomEasy);
                 }
             }
-            else if (SingletonBehaviour<MainGameController>.Instance.DLevel == DifficultyLevel.Medium || listCell.Count < 25)
+            else if (MainGameController.Instance.DLevel == DifficultyLevel.Medium || listCell.Count < 25)
             {
                 for (int i = 0; i < listCell.Count; i++)
                 {
                     InitCellItem(listCell[i]);
                 }
             }
-            else if (SingletonBehaviour<MainGameController>.Instance.DLevel == DifficultyLevel.Difficult)
+            else if (MainGameController.Instance.DLevel == DifficultyLevel.Difficult)
             {
                 for (int i = 0; i < listCell.Count; i++)
                 {
@@ -577,7 +577,7 @@ namespace ZalbeVex.Games.Pikachu
             if (HandleMatchLine(cell1.Coordinates, cell2.Coordinates) && cell1.ItemIndex == cell2.ItemIndex)
             {
                 StartCoroutine(lineController.DrawLine(posItemDraw.ToArray()));
-                SingletonBehaviour<SoundManager>.Instance.PlaySfx("Correct");
+                SoundManager.Instance.PlaySfx("Correct");
                 // Gives the line a moment to appear before the cells disappear.
                 yield return new WaitForSeconds(.25f);
 
@@ -599,7 +599,7 @@ namespace ZalbeVex.Games.Pikachu
             }
             else
             {
-                SingletonBehaviour<SoundManager>.Instance.PlaySfx("Incorrect");
+                SoundManager.Instance.PlaySfx("Incorrect");
                 yield return new WaitForEndOfFrame();
                 ListCellSelected.Clear();
             }
@@ -620,7 +620,7 @@ namespace ZalbeVex.Games.Pikachu
         IEnumerator TestHint()
         {
             Debug.LogWarning("TESTING HINT");
-            if (ListCellRemain.Count >= 2 && (SingletonBehaviour<MainGameController>.Instance.RemainTurn >= 0))
+            if (ListCellRemain.Count >= 2 && (MainGameController.Instance.RemainTurn >= 0))
             {
                 ShowHint();
                 yield return new WaitForSeconds(.1f);
@@ -740,12 +740,12 @@ namespace ZalbeVex.Games.Pikachu
             }
             // No joinable pair: reshuffle while turns remain. At zero turns, OnChangeItems(true)
             // is raised and the board is left as is. Negative turns do neither.
-            if (isLoop && SingletonBehaviour<MainGameController>.Instance.RemainTurn > 0)
+            if (isLoop && MainGameController.Instance.RemainTurn > 0)
             {
                 isChanging = true;
                 SetRandomCell();
             }
-            else if(isLoop && SingletonBehaviour<MainGameController>.Instance.RemainTurn == 0)
+            else if(isLoop && MainGameController.Instance.RemainTurn == 0)
             {
                 OnChangeItems(true);
             }

@@ -440,7 +440,7 @@ namespace ZalbeVex.Games.Pikachu
 
             // All three tables are saved together as JSON and then Base64 under one key.
             string jsonString = JsonUtility.ToJson(listHighScoreData);
-            string playerPrefsString = UnityUltilities.ToBase64(jsonString);
+            string playerPrefsString = jsonString.ToBase64();
             Debug.Log("playerPrefsString: " + playerPrefsString);
             PlayerPrefs.SetString(KeyPlayerPrefs, playerPrefsString);
 
@@ -470,7 +470,7 @@ namespace ZalbeVex.Games.Pikachu
             }
             else
             {
-                string jsonString = UnityUltilities.FromBase64(storedJson);
+                string jsonString = storedJson.FromBase64();
                 listHighScoreData = JsonUtility.FromJson<ListUserData>(jsonString);
             }
         }

@@ -59,7 +59,7 @@ namespace ZalbeVex.Games.Pikachu
                     // resumable before any popup, so quitting here cannot resume a lost game. The
                     // rewarded extra turn is offered only once per level (turnBonus below 1) and
                     // only if a video is already loaded; otherwise the game ends at once.
-                    PlayerPrefs.SetString("storeData", UnityUltilities.ToBase64(JsonUtility.ToJson(currentStoreData)));
+                    PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
                     if (turnBonus < 1 && UMController.Instance.IsRewardVideoLoaded)
                     {
                         SoundManager.Instance.PlaySfx("GameOver");
@@ -256,10 +256,10 @@ namespace ZalbeVex.Games.Pikachu
             InitializeButton();
             // Callbacks are set with "=", replacing any handler already on ItemPanel rather than
             // adding to it.
-            SingletonBehaviour<ItemPanel>.Instance.OnChangeItems = HandleChangeItems;
-            SingletonBehaviour<ItemPanel>.Instance.OnEndLevel = HandleEndLevel;
-            SingletonBehaviour<ItemPanel>.Instance.OnMatchItemsCorrected = HandleMatchItemCorrect;
-            SingletonBehaviour<ItemPanel>.Instance.OnGetMatchInfo = SetMatchInfo;
+            ItemPanel.Instance.OnChangeItems = HandleChangeItems;
+            ItemPanel.Instance.OnEndLevel = HandleEndLevel;
+            ItemPanel.Instance.OnMatchItemsCorrected = HandleMatchItemCorrect;
+            ItemPanel.Instance.OnGetMatchInfo = SetMatchInfo;
             objectRootMainGame.SetActive(false);
             IsPlaying = false;
             // Loading runs last because it may restore the board and open the pause popup, which
@@ -352,8 +352,8 @@ namespace ZalbeVex.Games.Pikachu
             LeaderBoardManager.OnBtnRestart_Clicked = Restart;
             LeaderBoardManager.OnBtnMenu_Clicked = BackToMenu;
 
-            SingletonBehaviour<ItemPanel>.Instance.HandleChangeIconPack(idCurrentIconPack);
-            SingletonBehaviour<ItemPanel>.Instance.ResumeLevel(ArrCurrentState, ArrCellItem);
+            ItemPanel.Instance.HandleChangeIconPack(idCurrentIconPack);
+            ItemPanel.Instance.ResumeLevel(ArrCurrentState, ArrCellItem);
 
             // A resumed game always opens paused; the countdown restarts only on ResumeGame, from
             // the restored time.
@@ -439,7 +439,7 @@ namespace ZalbeVex.Games.Pikachu
         {
             // Save
             idCurrentIconPack = (++idCurrentIconPack) % 5;
-            SingletonBehaviour<ItemPanel>.Instance.HandleChangeIconPack(idCurrentIconPack);
+            ItemPanel.Instance.HandleChangeIconPack(idCurrentIconPack);
             currentStoreData.IDIconPack = idCurrentIconPack;
             PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
 
@@ -464,7 +464,7 @@ namespace ZalbeVex.Games.Pikachu
             if (HintQuantity > 0)
             {
                 HintQuantity--;
-                SingletonBehaviour<ItemPanel>.Instance.ShowHint();
+                ItemPanel.Instance.ShowHint();
             }
             else
             {
@@ -722,7 +722,7 @@ namespace ZalbeVex.Games.Pikachu
             currentStoreData.NeedResume = true;
             currentStoreData.TurnBonus = turnBonus;
             PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
-            SingletonBehaviour<ItemPanel>.Instance.CheckCellsRemain();
+            ItemPanel.Instance.CheckCellsRemain();
         }
 
         private void LevelUp()
@@ -750,7 +750,7 @@ namespace ZalbeVex.Games.Pikachu
             StartCountDown(600f);
             SetActiveTweenHint();
 
-            SingletonBehaviour<ItemPanel>.Instance.LoadNewLevel(Level == 1);
+            ItemPanel.Instance.LoadNewLevel(Level == 1);
         }
 
         public void PauseGame()
@@ -888,7 +888,7 @@ namespace ZalbeVex.Games.Pikachu
 
         private void Restart()
         {
-            SingletonBehaviour<MenuController>.Instance.ShowPanelStartNewGame();
+            MenuController.Instance.ShowPanelStartNewGame();
         }
         #endregion
     }
