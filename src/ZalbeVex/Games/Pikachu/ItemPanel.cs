@@ -577,7 +577,7 @@ namespace ZalbeVex.Games.Pikachu
             if (HandleMatchLine(cell1.Coordinates, cell2.Coordinates) && cell1.ItemIndex == cell2.ItemIndex)
             {
                 StartCoroutine(lineController.DrawLine(posItemDraw.ToArray()));
-                SoundManager.Instance.PlaySfx("Correct");
+                SoundManager.Instance.PlaySfx(GameConfigs.SFX_CORRECT);
                 // Gives the line a moment to appear before the cells disappear.
                 yield return new WaitForSeconds(.25f);
 
@@ -599,7 +599,7 @@ namespace ZalbeVex.Games.Pikachu
             }
             else
             {
-                SoundManager.Instance.PlaySfx("Incorrect");
+                SoundManager.Instance.PlaySfx(GameConfigs.SFX_INCORRECT);
                 yield return new WaitForEndOfFrame();
                 ListCellSelected.Clear();
             }

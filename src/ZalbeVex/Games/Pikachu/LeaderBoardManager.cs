@@ -273,7 +273,7 @@ namespace ZalbeVex.Games.Pikachu
         private void HandleBtnConfirmNewScore_Clicked()
         {
             UMController.Instance.ShowRewardedVideoAd(null, null);
-            SoundManager.Instance.PlaySfx("Clicked", false);
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_CLIKCED, false);
             ImgCurtain.SetActive(false);
             NewScorePanel.SetActive(false);
             // The table is updated before the name is saved and the panel reopened with isAddNew
@@ -287,7 +287,7 @@ namespace ZalbeVex.Games.Pikachu
 
         private void HandleBtnBack_Clicked()
         {
-            SoundManager.Instance.PlaySfx("Clicked", false);
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_CLIKCED, false);
             ImgCurtain.SetActive(false);
             HighScorePanel.SetActive(false);
 
@@ -298,13 +298,13 @@ namespace ZalbeVex.Games.Pikachu
             // closes.
             if (isAddNew)
             {
-                PopupController.Instance.Initialize("Back to Menu or Restart?", "Menu", "Restart", OnBtnMenu_Clicked, OnBtnRestart_Clicked);
+                PopupController.Instance.Initialize(GameConfigs.MSG_BACK_LEADER_BOARD, GameConfigs.LABLE_MENU, GameConfigs.LABLE_RESTART, OnBtnMenu_Clicked, OnBtnRestart_Clicked);
             }
         }
 
         private void HandleBtnGoogleRanking_Clicked()
         {
-            SoundManager.Instance.PlaySfx("Clicked", false);
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_CLIKCED, false);
             UMController.Instance.ShowLeaderBoard();
         }
 

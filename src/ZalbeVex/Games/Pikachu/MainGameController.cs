@@ -59,10 +59,10 @@ namespace ZalbeVex.Games.Pikachu
                     // resumable before any popup, so quitting here cannot resume a lost game. The
                     // rewarded extra turn is offered only once per level (turnBonus below 1) and
                     // only if a video is already loaded; otherwise the game ends at once.
-                    PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+                    PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
                     if (turnBonus < 1 && UMController.Instance.IsRewardVideoLoaded)
                     {
-                        SoundManager.Instance.PlaySfx("GameOver");
+                        SoundManager.Instance.PlaySfx(GameConfigs.SFX_GAME_OVER);
                         ShowPopupMoreTurn();
                     }
                     else
@@ -112,7 +112,7 @@ namespace ZalbeVex.Games.Pikachu
             {
                 isMuteSfx = value;
                 SoundManager.Instance.ToggleMuteSfx(isMuteSfx);
-                PlayerPrefs.SetInt("PLAYERPREFS_SFX", isMuteSfx ? 1 : 0);
+                PlayerPrefs.SetInt(GameConfigs.KEY_SFX, isMuteSfx ? 1 : 0);
                 MenuController.Instance.IsMuteSfx = isMuteSfx;
             }
         }
@@ -124,7 +124,7 @@ namespace ZalbeVex.Games.Pikachu
             {
                 isMuteSong = value;
                 SoundManager.Instance.ToggleMuteSong(isMuteSong);
-                PlayerPrefs.SetInt("PLAYERPREFS_SONG", isMuteSong ? 1 : 0);
+                PlayerPrefs.SetInt(GameConfigs.KEY_SONG, isMuteSong ? 1 : 0);
                 MenuController.Instance.IsMuteSong = isMuteSong;
             }
         }
@@ -295,7 +295,7 @@ namespace ZalbeVex.Games.Pikachu
 
         private void GetStoreData()
         {
-            var data = PlayerPrefs.GetString("storeData");
+            var data = PlayerPrefs.GetString(GameConfigs.KEY_SAVE_GAME);
 
             if (!string.IsNullOrEmpty(data))
             {
@@ -305,7 +305,7 @@ namespace ZalbeVex.Games.Pikachu
             else
             {
                 currentStoreData = new StoreData();
-                PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+                PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
                 return;
 
             }
@@ -321,7 +321,7 @@ namespace ZalbeVex.Games.Pikachu
             MenuController.Instance.ResumeLastGame();
             
             // Load sounds
-            SoundManager.Instance.PlaySong("BGMusic");
+            SoundManager.Instance.PlaySong(GameConfigs.SONG_BG_MUSIC);
 
             // Load data
             Score = currentStoreData.Score;
@@ -388,18 +388,18 @@ namespace ZalbeVex.Games.Pikachu
 
             // Called on every countdown tick, so PlayerPrefs is rewritten about once per frame
             // while playing.
-            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
         }
 
         public void StartGame(DifficultyLevel level)
         {
-            SoundManager.Instance.PlaySong("BGMusic");
+            SoundManager.Instance.PlaySong(GameConfigs.SONG_BG_MUSIC);
 
             // The old save is cleared before the properties below run, because their setters write
             // into currentStoreData.
             currentStoreData.ClearData();
             currentStoreData.NeedResume = false;
-            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
 
             // RemainTurn is set before Score, and Score = 0 keeps SetStoreData from marking this
             // start resumable.
@@ -441,7 +441,7 @@ namespace ZalbeVex.Games.Pikachu
             idCurrentIconPack = (++idCurrentIconPack) % 5;
             ItemPanel.Instance.HandleChangeIconPack(idCurrentIconPack);
             currentStoreData.IDIconPack = idCurrentIconPack;
-            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
 
         }
 
@@ -460,7 +460,7 @@ namespace ZalbeVex.Games.Pikachu
             rtfQuestionMark.DOKill();
             rtfQuestionMark.localScale = Vector3.one;
 
-            SoundManager.Instance.PlaySfx("Clicked");
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_CLIKCED);
             if (HintQuantity > 0)
             {
                 HintQuantity--;
@@ -478,13 +478,13 @@ namespace ZalbeVex.Games.Pikachu
 
         private void HandleBtnRank_Clicked()
         {
-            SoundManager.Instance.PlaySfx("Clicked");
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_CLIKCED);
             Leaderboard.ShowHighScorePanel(false, DifficultyLevel.Difficult);
         }
 
         private void HandleBtnPause_Clicked()
         {
-            SoundManager.Instance.PlaySfx("Clicked");
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_CLIKCED);
 
             PauseGame();
 
@@ -493,21 +493,21 @@ namespace ZalbeVex.Games.Pikachu
 
         private void HandleBtnRestart_Clicked()
         {
-            SoundManager.Instance.PlaySfx("Clicked");
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_CLIKCED);
 
             ShowPopupRestart();
         }
 
         private void HandleBtnExit_Clicked()
         {
-            SoundManager.Instance.PlaySfx("Clicked");
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_CLIKCED);
 
             ShowPopupQuitGame();
         }
 
         private void HandleBtnHome_Clicked()
         {
-            SoundManager.Instance.PlaySfx("Clicked");
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_CLIKCED);
 
             ShowPopupBackToMenu();
         }
@@ -534,13 +534,13 @@ namespace ZalbeVex.Games.Pikachu
             {
  
                 RemainTurn--;
-                SoundManager.Instance.PlaySfx("Random");
+                SoundManager.Instance.PlaySfx(GameConfigs.SFX_RANDOM);
             }
         }
 
         private void HandleEndLevel()
         {
-            SoundManager.Instance.PlaySfx("Finish");
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_END_LEVEL);
             IsPlaying = false;
 
             // The end-of-level flag is saved so a game left on the end-level popup moves on to the
@@ -548,7 +548,7 @@ namespace ZalbeVex.Games.Pikachu
             isEndLevel = true;
             currentStoreData.IsEndLevel = isEndLevel;
 
-            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
 
             KillTweenTimer();
 
@@ -595,10 +595,10 @@ namespace ZalbeVex.Games.Pikachu
 
         private void ShowPopupEndLevel()
         {
-            PopupController.Instance.Initialize(string.Format("Completed level: {0}" +
-                                                                "\nBonus score: {1}",
+            PopupController.Instance.Initialize(string.Format(GameConfigs.MSG_END_LEVEL + "{0}" +
+                                                                "\n" + GameConfigs.MSG_BONUS + "{1}",
                                                                 Level,
-                                                                bonusScore.ToString()), "Next level", string.Empty,
+                                                                bonusScore.ToString()), GameConfigs.LABLE_NEXT_LEVEL, string.Empty,
                 () =>
                 {
                     LevelUp();
@@ -608,21 +608,21 @@ namespace ZalbeVex.Games.Pikachu
 
         private void ShowPopupBackToMenu()
         {
-            PopupController.Instance.Initialize("Do you really want to back to Menu?",
+            PopupController.Instance.Initialize(GameConfigs.MSG_BACK_TO_MENU,
                 GameConfigs.LABLE_YES, GameConfigs.LABLE_NO,
                 BackToMenu, null);
         }
 
         private void ShowPopupRestart()
         {
-            PopupController.Instance.Initialize("Do you really want to Restart?",
+            PopupController.Instance.Initialize(GameConfigs.MSG_RESTART,
                 GameConfigs.LABLE_YES, GameConfigs.LABLE_NO,
                 Restart, null);
         }
 
         private void ShowPopupQuitGame()
         {
-            PopupController.Instance.Initialize("Do you really want to quit game?", GameConfigs.LABLE_YES, GameConfigs.LABLE_NO, MenuController.Instance.QuitGame, null);
+            PopupController.Instance.Initialize(GameConfigs.MSG_QUIT_GAME, GameConfigs.LABLE_YES, GameConfigs.LABLE_NO, MenuController.Instance.QuitGame, null);
         }
 
         private void ShowPopupMoreTurn()
@@ -633,32 +633,32 @@ namespace ZalbeVex.Games.Pikachu
             SetActiveTweenHint(false);
 
             currentStoreData.NeedResume = false;
-            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
             // Declining or a failed video both end the game.
-            PopupController.Instance.Initialize("Watch video to get one more turn?", GameConfigs.LABLE_YES, GameConfigs.LABLE_NO, WatchVideoToMoreTurn, GameOver);
+            PopupController.Instance.Initialize(GameConfigs.MSG_MORE_GAME, GameConfigs.LABLE_YES, GameConfigs.LABLE_NO, WatchVideoToMoreTurn, GameOver);
         }
 
         private void ShowPopupLoseGame()
         {
-            PopupController.Instance.Initialize("You Lose!!!\nYour score: " + Score.ToString(),
-                "Menu",
-                "Restart",
+            PopupController.Instance.Initialize(GameConfigs.MSG_LOSE_GAME + "\n" + GameConfigs.MSG_WIN_SCORE + Score.ToString(),
+                GameConfigs.LABLE_MENU,
+                GameConfigs.LABLE_RESTART,
                 BackToMenu,
                 Restart);
         }
 
         private void ShowPopupWinGame()
         {
-            PopupController.Instance.Initialize("You Win!!!\nYour score: " + Score.ToString(),
-                "Menu",
-                "Restart",
+            PopupController.Instance.Initialize(GameConfigs.MSG_WIN_GAME + "\n" + GameConfigs.MSG_WIN_SCORE + Score.ToString(),
+                GameConfigs.LABLE_MENU,
+                GameConfigs.LABLE_RESTART,
                 BackToMenu,
                 Restart);
         }
 
         private void ShowPopupPauseGame()
         {
-            PopupController.Instance.Initialize("Paused...", "Resume", string.Empty,
+            PopupController.Instance.Initialize(GameConfigs.MSG_PAUSE_GAME, GameConfigs.LABLE_RESUME, string.Empty,
                 ResumeGame, null);
         }
 
@@ -668,7 +668,7 @@ namespace ZalbeVex.Games.Pikachu
             IsPlaying = false;
             currentStoreData.ClearData();
             currentStoreData.NeedResume = false;
-            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
             objectRootMainGame.SetActive(false);
             MenuController.Instance.BackToMenu();
         }
@@ -677,7 +677,7 @@ namespace ZalbeVex.Games.Pikachu
         {
             currentStoreData.ClearData();
             currentStoreData.NeedResume = false;
-            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
 
             // The win popup is shown only when CheckNewScore returns false; on true the
             // leaderboard's own flow takes over, using the restart and menu callbacks set at game
@@ -696,13 +696,13 @@ namespace ZalbeVex.Games.Pikachu
 
         private void GameOver()
         {
-            SoundManager.Instance.PlaySfx("GameOver");
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_GAME_OVER);
             IsPlaying = false;
             KillTweenTimer();
 
             currentStoreData.ClearData();
             currentStoreData.NeedResume = false;
-            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
             if (!Leaderboard.CheckNewScore(score, DLevel))
             {
                 ShowPopupLoseGame();
@@ -721,7 +721,7 @@ namespace ZalbeVex.Games.Pikachu
             turnBonus++;
             currentStoreData.NeedResume = true;
             currentStoreData.TurnBonus = turnBonus;
-            PlayerPrefs.SetString("storeData", JsonUtility.ToJson(currentStoreData).ToBase64());
+            PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
             ItemPanel.Instance.CheckCellsRemain();
         }
 

@@ -52,9 +52,7 @@ namespace ZalbeVex.Games.Pikachu
 				isMuteSfx = value;
 				toggleSfx.isOn = isMuteSfx;
 				SoundManager.Instance.ToggleMuteSfx(isMuteSfx);
-				// This literal must equal GameConfigs.KEY_SFX, because Awake reads the value back
-				// through that constant.
-				PlayerPrefs.SetInt("PLAYERPREFS_SFX", isMuteSfx ? 1 : 0);
+				PlayerPrefs.SetInt(GameConfigs.KEY_SFX, isMuteSfx ? 1 : 0);
 			}
 		}
 
@@ -69,9 +67,7 @@ namespace ZalbeVex.Games.Pikachu
 				isMuteSong = value;
 				toggleSong.isOn = isMuteSong;
 				SoundManager.Instance.ToggleMuteSong(isMuteSong);
-				// This literal must equal GameConfigs.KEY_SONG, because Awake reads the value back
-				// through that constant.
-				PlayerPrefs.SetInt("PLAYERPREFS_SONG", isMuteSong ? 1 : 0);
+				PlayerPrefs.SetInt(GameConfigs.KEY_SONG, isMuteSong ? 1 : 0);
 			}
 		}
 

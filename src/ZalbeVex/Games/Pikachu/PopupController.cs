@@ -104,7 +104,7 @@ namespace ZalbeVex.Games.Pikachu
         private void HandleBtnRight_Clicked()
         {
             var onClick = onClickBtnRight;
-            SoundManager.Instance.PlaySfx("Clicked", false);
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_CLIKCED, false);
             Close();
             if (onClick != null)
                 onClick();
@@ -113,7 +113,7 @@ namespace ZalbeVex.Games.Pikachu
         private void HandleBtnLeft_Clicked()
         {
             var onClick = onClickBtnLeft;
-            SoundManager.Instance.PlaySfx("Clicked", false);
+            SoundManager.Instance.PlaySfx(GameConfigs.SFX_CLIKCED, false);
             Close();
             if (onClick != null)
                 onClick();
