@@ -547,8 +547,8 @@ namespace ZalbeVex.Games.Pikachu
             // The outer routing lines sit one cell-spacing outside the grid. The vertical spacing
             // comes from cells 0 and 16, which are the same column one row apart, and the
             // horizontal spacing from cells 0 and 1. Cell 15 is the end of the first row.
-            Top_Line = CellItem[0].transform.position.y + System.Math.Abs(CellItem[0].transform.position.y - CellItem[16].transform.position.y);
-            Btm_Line = CellItem[CellItem.Length - 1].transform.position.y - System.Math.Abs(CellItem[0].transform.position.y - CellItem[16].transform.position.y);
+            Top_Line = CellItem[0].transform.position.y + System.Math.Abs(CellItem[0].transform.position.y - CellItem[GameConfigs.WIDTH].transform.position.y);
+            Btm_Line = CellItem[CellItem.Length - 1].transform.position.y - System.Math.Abs(CellItem[0].transform.position.y - CellItem[GameConfigs.WIDTH].transform.position.y);
             Left_Line = CellItem[0].transform.position.x - System.Math.Abs(CellItem[0].transform.position.x - CellItem[1].transform.position.x);
             Right_Line = CellItem[15].transform.position.x + System.Math.Abs(CellItem[0].transform.position.x - CellItem[1].transform.position.x);
         }
@@ -579,7 +579,7 @@ namespace ZalbeVex.Games.Pikachu
                 StartCoroutine(lineController.DrawLine(posItemDraw.ToArray()));
                 SoundManager.Instance.PlaySfx(GameConfigs.SFX_CORRECT);
                 // Gives the line a moment to appear before the cells disappear.
-                yield return new WaitForSeconds(.25f);
+                yield return new WaitForSeconds(GameConfigs.TIME_SHOW_LINE);
 
                 cell1.DeActiveCell();
                 cell2.DeActiveCell();
@@ -836,7 +836,7 @@ namespace ZalbeVex.Games.Pikachu
                 var maxX = (int)((minX == (int)cell1.x) ? cell2.x : cell1.x);
                 for (int i = minX + 1; i < maxX; i++)
                 {
-                    int idIndex = i + (int)cell1.y * 16;
+                    int idIndex = i + (int)cell1.y * GameConfigs.WIDTH;
                     if (!CellItem[idIndex].CellDeactived)
                     {
                         return false;
@@ -856,8 +856,8 @@ namespace ZalbeVex.Games.Pikachu
             Vector2 tempCell1 = new Vector2(cell1.x, cell2.y);
             Vector2 tempCell2 = new Vector2(cell2.x, cell1.y);
 
-            int idTemp1 = (int)tempCell1.x + (int)tempCell1.y * 16;
-            int idTemp2 = (int)tempCell2.x + (int)tempCell2.y * 16;
+            int idTemp1 = (int)tempCell1.x + (int)tempCell1.y * GameConfigs.WIDTH;
+            int idTemp2 = (int)tempCell2.x + (int)tempCell2.y * GameConfigs.WIDTH;
 
             if (CellItem[idTemp1].CellDeactived && HandleMatchLine_1(tempCell1, cell1, isDraw) && HandleMatchLine_1(tempCell1, cell2, isDraw))
             {
@@ -918,7 +918,7 @@ namespace ZalbeVex.Games.Pikachu
                 for (int j = minY; j <= maxY; j++)
                 {
                     Vector2 tempCell = new Vector2(i, j);
-                    int tempIndex = (int)tempCell.x + (int)tempCell.y * 16;
+                    int tempIndex = (int)tempCell.x + (int)tempCell.y * GameConfigs.WIDTH;
 
                     if (CellItem[tempIndex].CellDeactived && HandleMatchLine_1(tempCell, cell1, isDraw) && HandleMatchLine_2(tempCell, cell2, isDraw))
                     {
@@ -945,7 +945,7 @@ namespace ZalbeVex.Games.Pikachu
                     for (int j = minY; j <= maxY; j++)
                     {
                         Vector2 tempCell = new Vector2(i, j);
-                        int tempIndex = (int)tempCell.x + (int)tempCell.y * 16;
+                        int tempIndex = (int)tempCell.x + (int)tempCell.y * GameConfigs.WIDTH;
 
                         if (CellItem[tempIndex].CellDeactived && HandleMatchLine_1(tempCell, cell1, isDraw) && HandleMatchLine_2(tempCell, cell2, isDraw))
                         {
@@ -959,12 +959,12 @@ namespace ZalbeVex.Games.Pikachu
                         }
                     }
                 }
-                for (int i = minX; i < 16; i++)
+                for (int i = minX; i < GameConfigs.WIDTH; i++)
                 {
                     for (int j = minY; j <= maxY; j++)
                     {
                         Vector2 tempCell = new Vector2(i, j);
-                        int tempIndex = (int)tempCell.x + (int)tempCell.y * 16;
+                        int tempIndex = (int)tempCell.x + (int)tempCell.y * GameConfigs.WIDTH;
 
                         if (CellItem[tempIndex].CellDeactived && HandleMatchLine_1(tempCell, cell1, isDraw) && HandleMatchLine_2(tempCell, cell2, isDraw))
                         {
@@ -981,12 +981,12 @@ namespace ZalbeVex.Games.Pikachu
             }
             else
             {
-                for (int i = minX; i < 16; i++)
+                for (int i = minX; i < GameConfigs.WIDTH; i++)
                 {
                     for (int j = minY; j <= maxY; j++)
                     {
                         Vector2 tempCell = new Vector2(i, j);
-                        int tempIndex = (int)tempCell.x + (int)tempCell.y * 16;
+                        int tempIndex = (int)tempCell.x + (int)tempCell.y * GameConfigs.WIDTH;
 
                         if (CellItem[tempIndex].CellDeactived && HandleMatchLine_1(tempCell, cell1, isDraw) && HandleMatchLine_2(tempCell, cell2, isDraw))
                         {
@@ -1005,7 +1005,7 @@ namespace ZalbeVex.Games.Pikachu
                     for (int j = minY; j <= maxY; j++)
                     {
                         Vector2 tempCell = new Vector2(i, j);
-                        int tempIndex = (int)tempCell.x + (int)tempCell.y * 16;
+                        int tempIndex = (int)tempCell.x + (int)tempCell.y * GameConfigs.WIDTH;
 
                         if (CellItem[tempIndex].CellDeactived && HandleMatchLine_1(tempCell, cell1, isDraw) && HandleMatchLine_2(tempCell, cell2, isDraw))
                         {
@@ -1029,7 +1029,7 @@ namespace ZalbeVex.Games.Pikachu
                 for (int j = minX; j <= maxX; j++)
                 {
                     Vector2 tempCell = new Vector2(j, i);
-                    int tempIndex = (int)tempCell.x + (int)tempCell.y * 16;
+                    int tempIndex = (int)tempCell.x + (int)tempCell.y * GameConfigs.WIDTH;
 
                     if (CellItem[tempIndex].CellDeactived && HandleMatchLine_1(tempCell, cell1, isDraw) && HandleMatchLine_2(tempCell, cell2, isDraw))
                     {
@@ -1053,7 +1053,7 @@ namespace ZalbeVex.Games.Pikachu
                     for (int j = minX; j <= maxX; j++)
                     {
                         Vector2 tempCell = new Vector2(j, i);
-                        int tempIndex = (int)tempCell.x + (int)tempCell.y * 16;
+                        int tempIndex = (int)tempCell.x + (int)tempCell.y * GameConfigs.WIDTH;
 
                         if (CellItem[tempIndex].CellDeactived && HandleMatchLine_1(tempCell, cell1, isDraw) && HandleMatchLine_2(tempCell, cell2, isDraw))
                         {
@@ -1068,12 +1068,12 @@ namespace ZalbeVex.Games.Pikachu
                     }
                 }
                 // Scans rows below the pair up to the last row, 8.
-                for (int i = maxY; i < 9; i++)
+                for (int i = maxY; i < GameConfigs.HEIGHT; i++)
                 {
                     for (int j = minX; j <= maxX; j++)
                     {
                         Vector2 tempCell = new Vector2(j, i);
-                        int tempIndex = (int)tempCell.x + (int)tempCell.y * 16;
+                        int tempIndex = (int)tempCell.x + (int)tempCell.y * GameConfigs.WIDTH;
 
                         if (CellItem[tempIndex].CellDeactived && HandleMatchLine_1(tempCell, cell1, isDraw) && HandleMatchLine_2(tempCell, cell2, isDraw))
                         {
@@ -1090,12 +1090,12 @@ namespace ZalbeVex.Games.Pikachu
             }
             else
             {
-                for (int i = maxY; i < 9; i++)
+                for (int i = maxY; i < GameConfigs.HEIGHT; i++)
                 {
                     for (int j = minX; j <= maxX; j++)
                     {
                         Vector2 tempCell = new Vector2(j, i);
-                        int tempIndex = (int)tempCell.x + (int)tempCell.y * 16;
+                        int tempIndex = (int)tempCell.x + (int)tempCell.y * GameConfigs.WIDTH;
 
                         if (CellItem[tempIndex].CellDeactived && HandleMatchLine_1(tempCell, cell1, isDraw) && HandleMatchLine_2(tempCell, cell2, isDraw))
                         {
@@ -1114,7 +1114,7 @@ namespace ZalbeVex.Games.Pikachu
                     for (int j = minX; j <= maxX; j++)
                     {
                         Vector2 tempCell = new Vector2(j, i);
-                        int tempIndex = (int)tempCell.x + (int)tempCell.y * 16;
+                        int tempIndex = (int)tempCell.x + (int)tempCell.y * GameConfigs.WIDTH;
 
                         if (CellItem[tempIndex].CellDeactived && HandleMatchLine_1(tempCell, cell1, isDraw) && HandleMatchLine_2(tempCell, cell2, isDraw))
                         {
@@ -1215,7 +1215,7 @@ namespace ZalbeVex.Games.Pikachu
                 }
                 for (int i = 0; i < cell.x; i++)
                 {
-                    int tempIndex = i + (int)cell.y * 16;
+                    int tempIndex = i + (int)cell.y * GameConfigs.WIDTH;
                     if (!CellItem[tempIndex].CellDeactived)
                     {
                         return false;
@@ -1228,9 +1228,9 @@ namespace ZalbeVex.Games.Pikachu
                 {
                     return true;
                 }
-                for (int i = (int)cell.x + 1; i < 16; i++)
+                for (int i = (int)cell.x + 1; i < GameConfigs.WIDTH; i++)
                 {
-                    int tempIndex = i + (int)cell.y * 16;
+                    int tempIndex = i + (int)cell.y * GameConfigs.WIDTH;
                     if (!CellItem[tempIndex].CellDeactived)
                     {
                         return false;
@@ -1254,7 +1254,7 @@ namespace ZalbeVex.Games.Pikachu
                 }
                 for (int i = 0; i < cell.y; i++)
                 {
-                    int tempIndex = (int)cell.x + i * 16;
+                    int tempIndex = (int)cell.x + i * GameConfigs.WIDTH;
                     if (!CellItem[tempIndex].CellDeactived)
                     {
                         return false;
@@ -1267,9 +1267,9 @@ namespace ZalbeVex.Games.Pikachu
                 {
                     return true;
                 }
-                for (int i = (int)cell.y + 1; i < 9; i++)
+                for (int i = (int)cell.y + 1; i < GameConfigs.HEIGHT; i++)
                 {
-                    int tempIndex = (int)cell.x + i * 16;
+                    int tempIndex = (int)cell.x + i * GameConfigs.WIDTH;
                     if (!CellItem[tempIndex].CellDeactived)
                     {
                         return false;
@@ -1293,7 +1293,7 @@ namespace ZalbeVex.Games.Pikachu
 
         int GetCellIndex(int x, int y)
         {
-            return x + y * 16;
+            return x + y * GameConfigs.WIDTH;
         }
 
         /// <summary>
@@ -1302,17 +1302,17 @@ namespace ZalbeVex.Games.Pikachu
         /// </summary>
         int GetCellIndex(float x, float y)
         {
-            return (int)(x + y * 16);
+            return (int)(x + y * GameConfigs.WIDTH);
         }
 
         CellPanel GetCellItem(int x, int y)
         {
-            return CellItem[x + y * 16];
+            return CellItem[x + y * GameConfigs.WIDTH];
         }
 
         CellPanel GetCellItem(float x, float y)
         {
-            return CellItem[(int)(x + y * 16)];
+            return CellItem[(int)(x + y * GameConfigs.WIDTH)];
         }
 
         /// <summary>

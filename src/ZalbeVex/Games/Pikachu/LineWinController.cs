@@ -27,7 +27,7 @@ namespace ZalbeVex.Games.Pikachu
             lineWin.enabled = true;
             lineWin.positionCount = positions.Length;
             lineWin.SetPositions(positions);
-            yield return new WaitForSeconds(.25f);
+            yield return new WaitForSeconds(GameConfigs.TIME_SHOW_LINE);
             lineWin.enabled = false;
             lineWin.positionCount = 0;
         }

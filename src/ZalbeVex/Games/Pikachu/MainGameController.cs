@@ -60,7 +60,7 @@ namespace ZalbeVex.Games.Pikachu
                     // rewarded extra turn is offered only once per level (turnBonus below 1) and
                     // only if a video is already loaded; otherwise the game ends at once.
                     PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
-                    if (turnBonus < 1 && UMController.Instance.IsRewardVideoLoaded)
+                    if (turnBonus < GameConfigs.MAX_TURN_BONUS && UMController.Instance.IsRewardVideoLoaded)
                     {
                         SoundManager.Instance.PlaySfx(GameConfigs.SFX_GAME_OVER);
                         ShowPopupMoreTurn();
@@ -87,12 +87,12 @@ namespace ZalbeVex.Games.Pikachu
 
                 // Hints can be topped up by video at most three times per level, so a video is
                 // offered at zero hints only while hintBonus is below 3.
-                if (HintQuantity > 0 && hintBonus <= 3)
+                if (HintQuantity > 0 && hintBonus <= GameConfigs.MAX_HINT_BONUS)
                 {
                     txtHintQuantity.text = hintQuantity.ToString();
                     btnHint.interactable = true;
                 }
-                else if (HintQuantity == 0 && hintBonus < 3 && UMController.Instance.IsRewardVideoLoaded)
+                else if (HintQuantity == 0 && hintBonus < GameConfigs.MAX_HINT_BONUS && UMController.Instance.IsRewardVideoLoaded)
                 {
                     txtHintQuantity.text = "+";
                     btnHint.interactable = true;
@@ -135,7 +135,7 @@ namespace ZalbeVex.Games.Pikachu
         /// Scoring multiplier: Easy 1, Medium 2, Difficult 4. A match on Difficult gives 2 * 4 = 8
         /// points.
         /// </summary>
-        public int Coefficient => DLevel == DifficultyLevel.Difficult ? 4 : DLevel == DifficultyLevel.Medium ? 2 : 1;
+        public int Coefficient => DLevel == DifficultyLevel.Difficult ? GameConfigs.COEFFICIENT_DIFFICULT : DLevel == DifficultyLevel.Medium ? GameConfigs.COEFFICIENT_MEDIUM : GameConfigs.COEFFICIENT_EASY;
 
         public int Level = 1;
 
@@ -438,7 +438,7 @@ namespace ZalbeVex.Games.Pikachu
         private void HandleBtnChangeIconPack_Clicked()
         {
             // Save
-            idCurrentIconPack = (++idCurrentIconPack) % 5;
+            idCurrentIconPack = (++idCurrentIconPack) % GameConfigs.MAX_ICON_PACK;
             ItemPanel.Instance.HandleChangeIconPack(idCurrentIconPack);
             currentStoreData.IDIconPack = idCurrentIconPack;
             PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
@@ -557,7 +557,7 @@ namespace ZalbeVex.Games.Pikachu
             bonusScore = (int)(time * Coefficient);
             // Level 7 is the last level. Leftover turns add 30 points each, times the multiplier:
             // 3 turns on Difficult adds 3 * 4 * 30 = 360.
-            if (Level == 7)
+            if (Level == GameConfigs.MAX_LEVEL)
             {
                 bonusScore += remainTurn * Coefficient * 30;
 
@@ -746,8 +746,8 @@ namespace ZalbeVex.Games.Pikachu
             turnBonus = 0;
             // Every level starts with two hints, a full 600 s countdown and the bonus counters
             // reset.
-            HintQuantity = 2;
-            StartCountDown(600f);
+            HintQuantity = GameConfigs.MAX_HINT;
+            StartCountDown(GameConfigs.MAX_TIME);
             SetActiveTweenHint();
 
             ItemPanel.Instance.LoadNewLevel(Level == 1);
@@ -784,7 +784,7 @@ namespace ZalbeVex.Games.Pikachu
         public void AddMoreHint()
         {
             // Caps video-earned hints at three per level; later rewards are ignored.
-            if (hintBonus >= 3)
+            if (hintBonus >= GameConfigs.MAX_HINT_BONUS)
             {
                 return;
             }
@@ -857,13 +857,13 @@ namespace ZalbeVex.Games.Pikachu
 
         }
 
-        private void StartCountDown(float timeCountDown = 600f)
+        private void StartCountDown(float timeCountDown = GameConfigs.MAX_TIME)
         {
             IsPlaying = true;
             time = timeCountDown;
             // The fill is always measured against 600 s, so an extra turn resumed from 120 s shows
             // 0.2.
-            imgTimer.fillAmount = time / 600f;
+            imgTimer.fillAmount = time / GameConfigs.MAX_TIME;
 
             KillTweenTimer();
             // Counts down linearly, one unit per second of tween duration; reaching zero ends the
@@ -872,7 +872,7 @@ namespace ZalbeVex.Games.Pikachu
             {
                 time = tmp;
                 currentStoreData.Time = time;
-                imgTimer.fillAmount = time / 600f;
+                imgTimer.fillAmount = time / GameConfigs.MAX_TIME;
                 SetStoreData();
             }).OnComplete(() => GameOver()).SetEase(Ease.Linear);
         }
