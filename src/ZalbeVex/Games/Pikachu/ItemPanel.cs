@@ -407,15 +407,15 @@ namespace ZalbeVex.Games.Pikachu
         public void InitCellItem(int indexCell)
         {
             var idRand = UnityEngine.Random.Range(0, CellItem[0].CurrentSprsItem.Length);
-            var time = 0;
+            var timesUsed = 0;
             for (int i = 0; i < itemInitialized.Count; i++)
             {
-                if (idRand == itemInitialized[i]) time++;
+                if (idRand == itemInitialized[i]) timesUsed++;
             }
 
             // A rejected pick retries by recursion. If every icon is already at the cap, this
             // recursion never ends.
-            if (time >= ((countRemainCell >= CellItem[0].CurrentSprsItem.Length * 2) ? 3 : 2))
+            if (timesUsed >= ((countRemainCell >= CellItem[0].CurrentSprsItem.Length * 2) ? 3 : 2))
             {
                 InitCellItem(indexCell);
             }
@@ -433,7 +433,7 @@ namespace ZalbeVex.Games.Pikachu
         /// </summary>
         public void InitCellItem(List<int> listCell)
         {
-            int isRandom = 0;
+            int idItem = 0;
             int availableItem = CellItem[0].CurrentSprsItem.Length;
 
             // Lists under 15 cells always take uniform random icons, whatever the difficulty.
@@ -441,10 +441,10 @@ namespace ZalbeVex.Games.Pikachu
             {
                 for (int i = 0; i < listCell.Count; i++)
                 {
-                    int isRandomEasy = UnityEngine.Random.Range(0, availableItem);
+                    int idRand = UnityEngine.Random.Range(0, availableItem);
                     CellItem[listCell[i]].CellDeactived = false;
-                    CellItem[listCell[i]].UpdateSprite(isRandomEasy);
-                    itemInitialized.Add(isRandomEasy);
+                    CellItem[listCell[i]].UpdateSprite(idRand);
+                    itemInitialized.Add(idRand);
                 }
             }
             else if (MainGameController.Instance.DLevel == DifficultyLevel.Medium || listCell.Count < 25)
@@ -459,9 +459,9 @@ namespace ZalbeVex.Games.Pikachu
                 for (int i = 0; i < listCell.Count; i++)
                 {
                     CellItem[listCell[i]].CellDeactived = false;
-                    CellItem[listCell[i]].UpdateSprite(isRandom);
-                    itemInitialized.Add(isRandom);
-                    isRandom = ++isRandom % availableItem;
+                    CellItem[listCell[i]].UpdateSprite(idItem);
+                    itemInitialized.Add(idItem);
+                    idItem = (idItem + 1) % availableItem;
                 }
             }
         }

@@ -438,7 +438,7 @@ namespace ZalbeVex.Games.Pikachu
         private void HandleBtnChangeIconPack_Clicked()
         {
             // Save
-            idCurrentIconPack = (++idCurrentIconPack) % GameConfigs.MAX_ICON_PACK;
+            idCurrentIconPack = (idCurrentIconPack + 1) % GameConfigs.MAX_ICON_PACK;
             ItemPanel.Instance.HandleChangeIconPack(idCurrentIconPack);
             currentStoreData.IDIconPack = idCurrentIconPack;
             PlayerPrefs.SetString(GameConfigs.KEY_SAVE_GAME, JsonUtility.ToJson(currentStoreData).ToBase64());
@@ -582,8 +582,7 @@ namespace ZalbeVex.Games.Pikachu
         {
             // Random.Range with ints excludes the upper bound, so each ad type is picked about
             // half the time.
-            int ran = Random.Range(0, 2);
-            if (ran == 0)
+            if (Random.Range(0, 2) == 0)
             {
                 UMController.Instance.ShowInterstititalAd();
             }
@@ -868,9 +867,9 @@ namespace ZalbeVex.Games.Pikachu
             KillTweenTimer();
             // Counts down linearly, one unit per second of tween duration; reaching zero ends the
             // game through GameOver.
-            tweenTimer = DOVirtual.Float(timeCountDown, 0, timeCountDown, (tmp) =>
+            tweenTimer = DOVirtual.Float(timeCountDown, 0, timeCountDown, (timeLeft) =>
             {
-                time = tmp;
+                time = timeLeft;
                 currentStoreData.Time = time;
                 imgTimer.fillAmount = time / GameConfigs.MAX_TIME;
                 SetStoreData();

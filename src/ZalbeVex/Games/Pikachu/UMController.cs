@@ -77,7 +77,7 @@ namespace ZalbeVex.Games.Pikachu
         private GUIStyle style;
         #endregion
 
-        private float insscresement;
+        private float connectedCount;
 
         #endregion
 
@@ -175,9 +175,9 @@ namespace ZalbeVex.Games.Pikachu
                 banner2.Hide();
         }
 
-        private void OnFailedLoadingAction(GoogleMobileAdBanner obj)
+        private void OnFailedLoadingAction(GoogleMobileAdBanner banner)
         {
-            StartCoroutine("RefreshBanner", obj);
+            StartCoroutine("RefreshBanner", banner);
         }
 
         /// <summary>
@@ -327,8 +327,7 @@ namespace ZalbeVex.Games.Pikachu
             playTime++;
             if (playTime >= numberOfPlayToShowInterstitial)
             {
-                var randomAd = Random.Range(0, 2);
-                if (randomAd == 0)
+                if (Random.Range(0, 2) == 0)
                     ShowInterstititalAd();
                 else
                     ShowRewardedVideoAd();
@@ -391,8 +390,8 @@ namespace ZalbeVex.Games.Pikachu
         /// </summary>
         void OnPlayerConnected()
         {
-            insscresement++;
-            debugString = "Connected! " + insscresement;
+            connectedCount++;
+            debugString = "Connected! " + connectedCount;
             if(callBackSignIn != null)
             {
                 callBackSignIn.Invoke();
