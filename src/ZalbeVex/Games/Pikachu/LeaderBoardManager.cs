@@ -136,7 +136,7 @@ namespace ZalbeVex.Games.Pikachu
             BtnNext.onClick.AddListener(() => { CurrentPage += 1; });
             BtnBack.onClick.AddListener(() => { CurrentPage -= 1; });
             BtnConfirmNewScore.onClick.AddListener(HandleBtnConfirmNewScore_Clicked);
-            BtnClose.onClick.AddListener(HandleBtnBack_Clicked);
+            BtnClose.onClick.AddListener(HandleBtnClose_Clicked);
             BtnGoogleRanking.onClick.AddListener(HandleBtnGoogleRanking_Clicked);
             InputUsername.onValueChanged.AddListener(CheckInputField);
             InputUsername.characterLimit = MaxUsernameCharacter;
@@ -285,7 +285,7 @@ namespace ZalbeVex.Games.Pikachu
             InputUsername.text = string.Empty;
         }
 
-        private void HandleBtnBack_Clicked()
+        private void HandleBtnClose_Clicked()
         {
             SoundManager.Instance.PlaySfx(GameConfigs.SFX_CLIKCED, false);
             ImgCurtain.SetActive(false);
