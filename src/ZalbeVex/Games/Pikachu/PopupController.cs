@@ -1,4 +1,3 @@
-using ZalbeVex.Games.Pikachu;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
