@@ -3,7 +3,7 @@ using System;
 namespace ZalbeVex.Games.Pikachu
 {
     /// <summary>
-    /// The saved game, kept in PlayerPrefs as Base64 JSON under "storeData".
+    /// The saved game, kept in PlayerPrefs as Base64 JSON under GameConfigs.KEY_SAVE_GAME.
     /// </summary>
     [Serializable]
     public class StoreData
